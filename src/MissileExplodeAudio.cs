@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class MissileExplodeAudio : MonoBehaviour {
+	
+	// Audio things
+	SyberioAudioSource audioSource;
+	
+    // Use this for initialization
+    void Start () {
+		// Creates its own SyberioAudioSource and AudioSource at runtime, so the prefab needs
+		// neither.
+		audioSource = gameObject.AddComponent<SyberioAudioSource>();
+		if(audioSource) {
+			audioSource.AudioSource = gameObject.AddComponent<AudioSource>();
+			audioSource.AudioSource.playOnAwake = false;
+			audioSource.AudioSource.loop = false;
+			audioSource.AudioSource.minDistance = 10;
+			audioSource.AudioSource.maxDistance = 500;
+			audioSource.AudioSource.rolloffMode = AudioRolloffMode.Logarithmic;
+			
+			// Setting Volume applies the category scaling to the AudioSource before the one-shot
+			// plays, and the one-shot's volume scale is multiplied on top of that.
+			audioSource.Volume = boomVolume;
+			
+			audioSource.AudioSource.PlayOneShot(boomClip, boomVolume);
+		}
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+	
+	public AudioClip boomClip;
+	
+	public float boomVolume = 100f;
+}
