@@ -1,0 +1,176 @@
+// Stand-in for the engine's Matrix4x4: column vectors, m[row, column], translation in the last column.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Matrix4x4
+	{
+		public float m00, m10, m20, m30;
+		public float m01, m11, m21, m31;
+		public float m02, m12, m22, m32;
+		public float m03, m13, m23, m33;
+
+		public float this[int row, int column]
+		{
+			get { return this[row + column * 4]; }
+			set { this[row + column * 4] = value; }
+		}
+
+		/// <summary>Column-major index: row + column * 4.</summary>
+		public float this[int index]
+		{
+			get
+			{
+				switch (index)
+				{
+					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
+					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
+					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
+					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+			set
+			{
+				switch (index)
+				{
+					case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
+					case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+					case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
+					case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+		}
+
+		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
+		public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
+
+		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
+		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
+
+		/// <summary>Translation * rotation * scale.</summary>
+		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			Vector3 c0 = q * new Vector3(s.x, 0f, 0f), c1 = q * new Vector3(0f, s.y, 0f), c2 = q * new Vector3(0f, 0f, s.z);
+			Matrix4x4 m = new Matrix4x4();
+			m.m00 = c0.x; m.m10 = c0.y; m.m20 = c0.z;
+			m.m01 = c1.x; m.m11 = c1.y; m.m21 = c1.z;
+			m.m02 = c2.x; m.m12 = c2.y; m.m22 = c2.z;
+			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z; m.m33 = 1f;
+			return m;
+		}
+
+		public static Matrix4x4 Scale(Vector3 v)
+		{
+			Matrix4x4 m = new Matrix4x4();
+			m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; m.m33 = 1f;
+			return m;
+		}
+
+		public Matrix4x4 transpose
+		{
+			get
+			{
+				Matrix4x4 t = new Matrix4x4();
+				for (int r = 0; r < 4; r++)
+					for (int c = 0; c < 4; c++)
+						t[r, c] = this[c, r];
+				return t;
+			}
+		}
+
+		/// <summary>The inverse by cofactors; the zero matrix when this one is singular.</summary>
+		public Matrix4x4 inverse
+		{
+			get
+			{
+				double[] a = new double[16];
+				for (int i = 0; i < 16; i++) a[i] = this[i / 4, i % 4]; // row-major copy
+				double[] inv = new double[16];
+				inv[0] = a[5] * a[10] * a[15] - a[5] * a[11] * a[14] - a[9] * a[6] * a[15] + a[9] * a[7] * a[14] + a[13] * a[6] * a[11] - a[13] * a[7] * a[10];
+				inv[4] = -a[4] * a[10] * a[15] + a[4] * a[11] * a[14] + a[8] * a[6] * a[15] - a[8] * a[7] * a[14] - a[12] * a[6] * a[11] + a[12] * a[7] * a[10];
+				inv[8] = a[4] * a[9] * a[15] - a[4] * a[11] * a[13] - a[8] * a[5] * a[15] + a[8] * a[7] * a[13] + a[12] * a[5] * a[11] - a[12] * a[7] * a[9];
+				inv[12] = -a[4] * a[9] * a[14] + a[4] * a[10] * a[13] + a[8] * a[5] * a[14] - a[8] * a[6] * a[13] - a[12] * a[5] * a[10] + a[12] * a[6] * a[9];
+				inv[1] = -a[1] * a[10] * a[15] + a[1] * a[11] * a[14] + a[9] * a[2] * a[15] - a[9] * a[3] * a[14] - a[13] * a[2] * a[11] + a[13] * a[3] * a[10];
+				inv[5] = a[0] * a[10] * a[15] - a[0] * a[11] * a[14] - a[8] * a[2] * a[15] + a[8] * a[3] * a[14] + a[12] * a[2] * a[11] - a[12] * a[3] * a[10];
+				inv[9] = -a[0] * a[9] * a[15] + a[0] * a[11] * a[13] + a[8] * a[1] * a[15] - a[8] * a[3] * a[13] - a[12] * a[1] * a[11] + a[12] * a[3] * a[9];
+				inv[13] = a[0] * a[9] * a[14] - a[0] * a[10] * a[13] - a[8] * a[1] * a[14] + a[8] * a[2] * a[13] + a[12] * a[1] * a[10] - a[12] * a[2] * a[9];
+				inv[2] = a[1] * a[6] * a[15] - a[1] * a[7] * a[14] - a[5] * a[2] * a[15] + a[5] * a[3] * a[14] + a[13] * a[2] * a[7] - a[13] * a[3] * a[6];
+				inv[6] = -a[0] * a[6] * a[15] + a[0] * a[7] * a[14] + a[4] * a[2] * a[15] - a[4] * a[3] * a[14] - a[12] * a[2] * a[7] + a[12] * a[3] * a[6];
+				inv[10] = a[0] * a[5] * a[15] - a[0] * a[7] * a[13] - a[4] * a[1] * a[15] + a[4] * a[3] * a[13] + a[12] * a[1] * a[7] - a[12] * a[3] * a[5];
+				inv[14] = -a[0] * a[5] * a[14] + a[0] * a[6] * a[13] + a[4] * a[1] * a[14] - a[4] * a[2] * a[13] - a[12] * a[1] * a[6] + a[12] * a[2] * a[5];
+				inv[3] = -a[1] * a[6] * a[11] + a[1] * a[7] * a[10] + a[5] * a[2] * a[11] - a[5] * a[3] * a[10] - a[9] * a[2] * a[7] + a[9] * a[3] * a[6];
+				inv[7] = a[0] * a[6] * a[11] - a[0] * a[7] * a[10] - a[4] * a[2] * a[11] + a[4] * a[3] * a[10] + a[8] * a[2] * a[7] - a[8] * a[3] * a[6];
+				inv[11] = -a[0] * a[5] * a[11] + a[0] * a[7] * a[9] + a[4] * a[1] * a[11] - a[4] * a[3] * a[9] - a[8] * a[1] * a[7] + a[8] * a[3] * a[5];
+				inv[15] = a[0] * a[5] * a[10] - a[0] * a[6] * a[9] - a[4] * a[1] * a[10] + a[4] * a[2] * a[9] + a[8] * a[1] * a[6] - a[8] * a[2] * a[5];
+				double det = a[0] * inv[0] + a[1] * inv[4] + a[2] * inv[8] + a[3] * inv[12];
+				Matrix4x4 m = new Matrix4x4();
+				if (det == 0) return m;
+				for (int i = 0; i < 16; i++) m[i / 4, i % 4] = (float)(inv[i] / det);
+				return m;
+			}
+		}
+
+		/// <summary>Full projective transform of a point (divides by w).</summary>
+		public Vector3 MultiplyPoint(Vector3 v)
+		{
+			Vector3 r = MultiplyPoint3x4(v);
+			float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
+			w = 1f / w;
+			return new Vector3(r.x * w, r.y * w, r.z * w);
+		}
+
+		public Vector3 MultiplyPoint3x4(Vector3 v)
+		{
+			return new Vector3(
+				m00 * v.x + m01 * v.y + m02 * v.z + m03,
+				m10 * v.x + m11 * v.y + m12 * v.z + m13,
+				m20 * v.x + m21 * v.y + m22 * v.z + m23);
+		}
+
+		public Vector3 MultiplyVector(Vector3 v)
+		{
+			return new Vector3(
+				m00 * v.x + m01 * v.y + m02 * v.z,
+				m10 * v.x + m11 * v.y + m12 * v.z,
+				m20 * v.x + m21 * v.y + m22 * v.z);
+		}
+
+		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+		{
+			Matrix4x4 m = new Matrix4x4();
+			for (int r = 0; r < 4; r++)
+				for (int c = 0; c < 4; c++)
+					m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
+			return m;
+		}
+
+		public static Vector4 operator *(Matrix4x4 a, Vector4 v)
+		{
+			return new Vector4(
+				a.m00 * v.x + a.m01 * v.y + a.m02 * v.z + a.m03 * v.w,
+				a.m10 * v.x + a.m11 * v.y + a.m12 * v.z + a.m13 * v.w,
+				a.m20 * v.x + a.m21 * v.y + a.m22 * v.z + a.m23 * v.w,
+				a.m30 * v.x + a.m31 * v.y + a.m32 * v.z + a.m33 * v.w);
+		}
+
+		public static bool operator ==(Matrix4x4 a, Matrix4x4 b)
+		{
+			for (int i = 0; i < 16; i++) if (a[i] != b[i]) return false;
+			return true;
+		}
+		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !(a == b); }
+
+		public override bool Equals(object other) { return other is Matrix4x4 m && this == m; }
+		public override int GetHashCode() { int h = 0; for (int i = 0; i < 16; i++) h = h * 31 + this[i].GetHashCode(); return h; }
+		public override string ToString()
+		{
+			string s = "";
+			for (int r = 0; r < 4; r++)
+				s += string.Format(CultureInfo.InvariantCulture, "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n", this[r, 0], this[r, 1], this[r, 2], this[r, 3]);
+			return s;
+		}
+	}
+}

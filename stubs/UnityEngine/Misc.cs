@@ -1,0 +1,142 @@
+// Stand-in for small engine services: Gizmos (no drawing), iPhoneUtils/iPhoneSettings, QualitySettings, and legacy Animation (clip states timed on game time, nothing animated).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Gizmos
+    {
+        public static Color color = Color.white;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawRay(Vector3 from, Vector3 direction) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+
+    public static class iPhoneUtils
+    {
+        public static void Vibrate() { }
+    }
+
+    public static class iPhoneSettings
+    {
+        public static bool screenCanDarken = true;
+    }
+
+    public enum QualityLevel { Fastest, Fast, Simple, Good, Beautiful, Fantastic }
+
+    public static class QualitySettings
+    {
+        public static QualityLevel currentLevel = QualityLevel.Good;
+    }
+
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
+    public class AnimationClip : Object
+    {
+        public float length;
+        public WrapMode wrapMode;
+    }
+
+    public class AnimationState
+    {
+        internal Animation owner;
+        public string name;
+        public AnimationClip clip;
+        public WrapMode wrapMode;
+        public float weight = 1f;
+        float m_Speed = 1f, baseTime, startedAt;
+        internal bool playing;
+
+        public static implicit operator bool(AnimationState s) { return s != null; }
+
+        public float length { get { return clip != null ? clip.length : 0f; } }
+        public bool enabled { get { return playing; } set { if (value) owner.Play(name); else Stop(); } }
+
+        float Raw { get { return playing ? baseTime + (Time.time - startedAt) * m_Speed : baseTime; } }
+        bool Endless { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever; } }
+
+        public float time
+        {
+            get
+            {
+                float t = Raw;
+                if (Endless && wrapMode != WrapMode.ClampForever && length > 0f) return Mathf.Repeat(t, length);
+                return Mathf.Clamp(t, 0f, length);
+            }
+            set { baseTime = value; startedAt = Time.time; }
+        }
+        public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
+        public float speed { get { return m_Speed; } set { baseTime = Raw; startedAt = Time.time; m_Speed = value; } }
+
+        // A clip played once stops when its time runs past either end.
+        internal bool IsPlaying
+        {
+            get
+            {
+                if (!playing) return false;
+                float t = Raw;
+                if (Endless || (t >= 0f && t <= length)) return true;
+                Stop();
+                return false;
+            }
+        }
+
+        internal void Start() { if (!IsPlaying) { playing = true; startedAt = Time.time; } }
+        internal void Stop() { playing = false; baseTime = 0f; }
+    }
+
+    public class Animation : Behaviour, IEnumerable
+    {
+        public AnimationClip clip;
+        public bool playAutomatically = true;
+        public WrapMode wrapMode;
+        List<AnimationState> states = new List<AnimationState>();
+
+        // States belong to this component (a copied component gets its own).
+        List<AnimationState> States()
+        {
+            if (states.Count > 0 && states[0].owner != this)
+            {
+                var own = new List<AnimationState>();
+                foreach (AnimationState s in states)
+                    own.Add(new AnimationState { owner = this, name = s.name, clip = s.clip, wrapMode = s.wrapMode });
+                states = own;
+            }
+            return states;
+        }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            States().Add(new AnimationState { owner = this, name = newName, clip = clip, wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
+            if (this.clip == null) this.clip = clip;
+        }
+
+        public AnimationState this[string name]
+        {
+            get { foreach (AnimationState s in States()) if (s.name == name) return s; return null; }
+        }
+
+        public bool isPlaying { get { foreach (AnimationState s in States()) if (s.IsPlaying) return true; return false; } }
+        public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.IsPlaying; }
+
+        public bool Play() { return clip != null && Play(clip.name); }
+        public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
+        {
+            AnimationState s = this[animation];
+            if (s == null) return false;
+            foreach (AnimationState o in States()) if (o != s) o.Stop();
+            s.Start();
+            return true;
+        }
+        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
+
+        public void Stop() { foreach (AnimationState s in States()) s.Stop(); }
+        public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.Stop(); }
+
+        public IEnumerator GetEnumerator() { return States().GetEnumerator(); }
+    }
+}

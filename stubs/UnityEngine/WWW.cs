@@ -1,0 +1,42 @@
+// Stand-in for the engine's WWW: a real HTTP GET on a background task; done when the reply has arrived.
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public sealed class WWW
+	{
+		static readonly HttpClient client = new HttpClient();
+		readonly string address;
+		byte[] data = new byte[0];
+		string failure;
+		volatile bool finished;
+
+		public WWW(string url)
+		{
+			address = url;
+			Task.Run(Fetch);
+		}
+
+		async Task Fetch()
+		{
+			try
+			{
+				using (HttpResponseMessage reply = await client.GetAsync(address))
+				{
+					data = await reply.Content.ReadAsByteArrayAsync();
+					if (!reply.IsSuccessStatusCode) failure = (int)reply.StatusCode + " " + reply.ReasonPhrase;
+				}
+			}
+			catch (Exception e) { failure = e.Message; }
+			finally { finished = true; }
+		}
+
+		public string url { get { return address; } }
+		public bool isDone { get { return finished; } }
+		public string error { get { return finished ? failure : null; } }
+		public byte[] bytes { get { return finished ? data : new byte[0]; } }
+		public string text { get { return finished ? System.Text.Encoding.UTF8.GetString(data) : ""; } }
+	}
+}
