@@ -35,7 +35,7 @@ namespace UnityEngine
 		{
 			if (Time.frameCount <= yieldFrame) return false;
 			if (waitingOn is WaitForSeconds) return Time.timeD + 1e-6 >= resumeTime;
-			if (waitingOn is WWW www) return www.isDone;
+			if (waitingOn is WWW www) { www.Wait(); return www.isDone; }
 			if (waitingOn is AsyncOperation op) return op.isDone;
 			if (waitingOn is Coroutine c) return c.done;
 			return true;

@@ -1,4 +1,5 @@
 // Stand-in for the engine's WWW: a real HTTP GET on a background task; done when the reply has arrived.
+// Frames here run faster than the clock, so a coroutine waiting on it holds its frame until the reply (Wait).
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -12,11 +13,12 @@ namespace UnityEngine
 		byte[] data = new byte[0];
 		string failure;
 		volatile bool finished;
+		readonly Task fetching;
 
 		public WWW(string url)
 		{
 			address = url;
-			Task.Run(Fetch);
+			fetching = Task.Run(Fetch);
 		}
 
 		async Task Fetch()
@@ -32,6 +34,8 @@ namespace UnityEngine
 			catch (Exception e) { failure = e.Message; }
 			finally { finished = true; }
 		}
+
+		internal void Wait() { fetching.Wait(TimeSpan.FromSeconds(10)); }
 
 		public string url { get { return address; } }
 		public bool isDone { get { return finished; } }
