@@ -81,6 +81,11 @@ public class SyberioCar : MonoBehaviour
     }
 
     /// <summary>
+    /// AirborneStatus levels: a boost pushes only with at least OffroadFlat wheels down.
+    /// </summary>
+    public static class AirborneLevel { public const int OffroadFlat = 2; }
+
+    /// <summary>
     /// The lap number the car is currently on.
     /// </summary>
     public int CurrentLap
@@ -698,3 +703,9 @@ public class SyberioCar : MonoBehaviour
         return 0;
     }
 }
+
+/// <summary>
+/// AirborneStatus level from which a wing acts: three or more wheels down, where the car's own
+/// airborne downforce stops.
+/// </summary>
+public static class AirtimeLevel { public const int high = 3; }

@@ -1,0 +1,176 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The race on the first track: setup, countdown, checkpoints and laps, positions, the AI's racing line,
+// the chase camera and the results.
+[Collection("engine")]
+public class RaceTests
+{
+	SyberioRace race;
+	SyberioCheckPoint[] cps;   // by value: cps[0] is checkpoint 1, the last one the finish line
+
+	void Track(float timeToStart = 100)
+	{
+		EngineHost.Reset();
+		Scenes.Register(new Options());
+		EngineHost.LoadFirstScene("Track01_Mobile_02");
+		EngineHost.Step(2);
+		race = SyberioRace.Instance;
+		race.TimeToStart = timeToStart;
+		cps = ((SyberioCheckPoint[])Object.FindObjectsOfType(typeof(SyberioCheckPoint))).OrderBy(c => c.CheckPointValue).ToArray();
+	}
+
+	// Drives the car through the checkpoints with these values, along each, then lifts it clear of them.
+	void Cross(SyberioCar car, params int[] values)
+	{
+		foreach (int v in values)
+		{
+			Transform cp = cps[v - 1].transform;
+			car.transform.position = cp.position + Vector3.up * 40;
+			EngineHost.Step();
+			car.transform.rotation = cp.rotation;
+			car.transform.position = cp.position;
+			EngineHost.Step();
+		}
+		car.transform.position += Vector3.up * 40;
+		EngineHost.Step();
+	}
+
+	static bool Drawn(string text) { return GUI.Drawn.Any(r => r.text == text); }
+
+	[Fact]
+	public void RaceSpawnsTheChosenCarAndSkinAndGivesEachCarItsInput()
+	{
+		EngineHost.Reset();
+		Scenes.Register(new Options());
+		GRacerGamePlaySession.Instance.PlayerCarPrefab = GRacerRace.ECarPrefabs.GT40;
+		GRacerGamePlaySession.Instance.CarSkin = 5;
+		EngineHost.LoadFirstScene("Track01_Mobile_02");
+		EngineHost.Step(2);
+		race = SyberioRace.Instance;
+		SyberioCar player = race.PlayerCar;
+		Assert.Equal(4, race.Cars.Length);
+		Assert.StartsWith("GT40_Mobile", player.name);
+		Assert.Equal(5, player.GetComponent<SyberioSkinHelper>().currentSkinIndex);
+		Assert.True(player.HumanInput.enabled && !player.AIInput.enabled);
+		Assert.All(race.Cars.Where(c => c != player), c => Assert.True(c.AIInput.enabled && !c.HumanInput.enabled));
+	}
+
+	[Fact]
+	public void RaceCountsDownStartsAndCountsLapsAtTheCheckPointsToTheFinish()
+	{
+		Track(3);
+		SyberioCar car = race.PlayerCar;
+		Assert.True(Drawn("3") && !race.RaceStarted);
+		EngineHost.Step(31);
+		Assert.True(Drawn("2") && !race.RaceStarted);
+		EngineHost.Step(60);
+		Assert.True(race.RaceStarted);
+		Assert.True(Drawn("GO"));
+		EngineHost.Step();
+		Assert.All(race.Cars, c => Assert.InRange(c.CurrentRaceTime, 0f, 0.1f));   // every car's clock starts with the race
+		Cross(car, 8);   // the grid stands behind the line: crossing it first counts no lap
+		Assert.Equal(1, car.CurrentLap);
+		Cross(car, 1, 2, 3, 4, 5, 6, 7, 8);
+		Assert.Equal(2, car.CurrentLap);
+		Cross(car, 2, 1, 3, 8);   // checkpoints skipped or taken out of order count nothing
+		Assert.Equal(2, car.CurrentLap);
+		Assert.Equal(2, car.NextCheckPointValue);
+		Cross(car, 2, 3, 4, 5, 6, 7, 8, 1, 2, 3, 4, 5, 6, 7, 8);
+		Assert.True(car.HasFinished);
+		Assert.Equal(1, car.CurrentPosition);
+		Assert.True(car.AIInput.enabled);   // the finished player's car drives itself
+	}
+
+	[Fact]
+	public void PositionsRankFinishedCarsThenNextCheckPointThenDistanceToIt()
+	{
+		Track();
+		race.NumLaps = 1;
+		SyberioCar[] c = race.Cars.OrderBy(x => x.IsPlayerCar).ToArray();
+		Cross(c[3], 8, 1, 2, 3, 4, 5, 6, 7, 8);
+		Cross(c[0], 8, 1);
+		Cross(c[1], 8, 1);
+		Vector3 cp1 = cps[0].transform.position, cp2 = cps[1].transform.position;
+		c[0].transform.position = cp2 + new Vector3(30, 40, 0);
+		c[1].transform.position = cp2 + new Vector3(5, 40, 0);
+		c[2].transform.position = cp1 + new Vector3(0, 40, -2);
+		race.SetCarPositions();
+		Assert.Equal(new[] { 3, 2, 4, 1 }, c.Select(x => x.CurrentPosition));
+		Assert.Null(race.GetCarInFrontOfCar(c[3]));
+		Assert.Same(c[3], race.GetCarInFrontOfCar(c[1]));
+		Assert.Same(c[0], race.GetCarInFrontOfCar(c[2]));
+	}
+
+	[Fact]
+	public void PathTargetIsTheFirstNodeThePredictedPositionHasNotPassed()
+	{
+		Track();
+		SyberioPathNode[] n = race.Path.CheckAndGetPathway();
+		SyberioPathNode node = null;
+		Vector3 at = Vector3.Lerp(n[2].transform.position, n[3].transform.position, 0.5f);
+		race.Path.GetTarget(at, at, ref node);
+		Assert.Same(n[3], node);
+		race.Path.GetTarget(at, Vector3.Lerp(n[5].transform.position, n[6].transform.position, 0.5f), ref node);
+		Assert.Same(n[6], node);
+		node = null;
+		race.Path.GetTarget(new Vector3(900, 0, 0), new Vector3(900, 0, 0), ref node);   // far off the track: still a node
+		Assert.NotNull(node);
+	}
+
+	[Fact]
+	public void AISteersTowardsTheRacingLineOnEitherSide()
+	{
+		Track(0);
+		SyberioCar car = race.PlayerCar;
+		foreach (SyberioCar other in race.Cars)
+			if (other != car) other.gameObject.active = false;
+		car.SetAiEnabled(true);
+		Assert.True(Roll(car, Vector3.left) > 0.5f);   // the line ahead (+z) lies to its right
+		Assert.True(Roll(car, Vector3.right) < -0.5f);
+	}
+
+	// The car rolling slowly across the first straight, heading this way: the AI's steering.
+	static float Roll(SyberioCar car, Vector3 heading)
+	{
+		car.transform.rotation = Quaternion.LookRotation(heading);
+		car.rigidbody.velocity = heading;
+		EngineHost.Step(2);
+		return car.Controls.SteerInput;
+	}
+
+	[Fact]
+	public void ChaseCameraFollowsThePlayersCarFromBehindAndSwitchesCars()
+	{
+		Track(0);
+		SyberioCar car = race.PlayerCar;
+		SyberioCarCamera cam = Camera.main.GetComponent<SyberioCarCamera>();
+		Assert.Same(car, cam.TargetCar);
+		car.transform.position += car.transform.forward * 40;
+		EngineHost.Step(60);
+		Vector3 back = cam.transform.position - car.transform.position;
+		Assert.True(Vector3.Dot(back, car.transform.forward) < -3);
+		Assert.True(back.magnitude < 12);
+		Input.SetKey(KeyCode.C, true);
+		EngineHost.Step();
+		Assert.NotSame(car, cam.TargetCar);
+	}
+
+	[Fact]
+	public void FinishShowsTheResultsAndGoldTimeThenNextRaceLoadsTheNextTrack()
+	{
+		Track(0);
+		race.NumLaps = 1;
+		Cross(race.PlayerCar, 8, 1, 2, 3, 4, 5, 6, 7, 8);
+		Assert.True(Drawn("FINISH"));
+		EngineHost.Step(95);
+		Assert.True(Drawn("1st") && Drawn("race time:"));
+		Assert.True(Drawn(HUD.ToTime(GRacerGamePlaySession.getGoldTime(GRacerRace.ETracks.Track01))));
+		EngineHost.Step(60);
+		GUI.Click(GUI.Drawn.First(r => r.text == "next race").rect.center);
+		EngineHost.Step(2);
+		Assert.Equal(GRacerRace.ETracks.Track02, GRacerGamePlaySession.Instance.Track);
+		Assert.Equal("Track02_Mobile_02", Application.loadedLevelName);   // through the loading scene
+	}
+}
