@@ -1,0 +1,152 @@
+using UnityEngine;
+using Xunit;
+
+// The player's car on the first track: input -> SyberioCarController -> wheels and drivetrain.
+[Collection("engine")]
+public class CarTests
+{
+	SyberioCar car;
+
+	// Loads the track, starts the race at once and keeps only the player's car.
+	void Race()
+	{
+		EngineHost.Reset();
+		Scenes.Register(new Options());
+		EngineHost.LoadFirstScene("Track01_Mobile_02");
+		EngineHost.Step(1);
+		SyberioRace.Instance.TimeToStart = 0;
+		EngineHost.Step(2);
+		car = SyberioRace.Instance.PlayerCar;
+		foreach (SyberioCar other in SyberioRace.Instance.Cars)
+			if (other != car) other.gameObject.active = false;
+	}
+
+	float ForwardSpeed { get { return Vector3.Dot(car.rigidbody.velocity, car.transform.forward); } }
+
+	[Fact]
+	public void ThrottleAndSteeringKeysDriveAndTurnThePlayersCar()
+	{
+		Race();
+		Vector3 start = car.transform.position;
+		Input.SetAxis("Throttle_Android", 1);
+		EngineHost.Step(45);
+		Assert.True(car.transform.position.z - start.z > 3);
+		Assert.Equal(2, car.Controls.Drivetrain.gear);
+		Input.SetAxis("Steering", 1);
+		EngineHost.Step(30);
+		Assert.True(car.transform.forward.x > 0.3f);   // turned right
+		Assert.Equal(4, car.AirborneStatus);
+	}
+
+	[Fact]
+	public void OnAPhoneTiltSteersAndATouchBrakes()
+	{
+		Race();
+		Input.SetAcceleration(new Vector3(0, -0.4f, -0.9f));   // tilted right; no touch keeps the throttle on
+		EngineHost.Step(60);
+		Assert.True(ForwardSpeed > 5);
+		Assert.True(car.transform.forward.x > 0.1f);
+		float before = ForwardSpeed;
+		Input.SetTouches(new Touch { position = new Vector2(512, 384), phase = TouchPhase.Began });
+		EngineHost.Step(10);
+		Assert.True(car.Controls.BrakeAmount > 0);
+		Assert.True(ForwardSpeed < before - 2);
+	}
+
+	[Fact]
+	public void PhoneControllerPadSteersAndDrives()
+	{
+		Race();
+		AndroidInput.secondaryTouchEnabled = true;
+		AndroidInput.SetSecondaryTouches(new Touch { position = new Vector2(10, 180) },   // far left of the steering pad
+			new Touch { position = new Vector2(900, 0) });                                 // bottom of the throttle pad
+		EngineHost.Step(45);
+		AndroidInput.secondaryTouchEnabled = false;   // the engine keeps this across resets
+		AndroidInput.SetSecondaryTouches();
+		Assert.True(car.HumanInput.PhoneControllerEnabled);   // what the HUD's flip prompt reads
+		Assert.True(ForwardSpeed > 3);
+		Assert.True(car.transform.forward.x < -0.1f);   // turned left
+	}
+
+	[Fact]
+	public void ResetButtonPutsAFlippedCarBackOnThePathWithAFlash()
+	{
+		Race();
+		car.transform.position += new Vector3(15, 0, 0);
+		car.transform.rotation = Quaternion.AngleAxis(180, Vector3.forward);
+		EngineHost.Step(2);
+		Input.SetButton("Reset_Android", true);
+		EngineHost.Step(2);
+		Assert.True(car.transform.up.y > 0.99f);
+		Assert.True(Mathf.Abs(car.transform.position.x - Scenes.TrackLoop(1).Radius) < 1);   // the racing line of the first straight
+		Assert.NotNull(car.GetComponent<SyberioGeometryFlashHelper>());
+		EngineHost.Step(15);
+		Assert.Equal(4, car.AirborneStatus);   // set down on its wheels
+	}
+
+	[Fact]
+	public void ACrashPlaysTheCrashSound()
+	{
+		Race();
+		EngineHost.Step(1);
+		Assert.False(car.GetComponent<AudioSource>().isPlaying);
+		SyberioCar other = SyberioRace.Instance.Cars[0] != car ? SyberioRace.Instance.Cars[0] : SyberioRace.Instance.Cars[1];
+		other.gameObject.active = true;
+		other.transform.position = car.transform.position + car.transform.right;
+		EngineHost.Step(1);
+		Assert.True(car.GetComponent<AudioSource>().isPlaying);
+	}
+
+	float TurnWithGrip(float gripScale)
+	{
+		Race();
+		car.rigidbody.velocity = car.transform.forward * 20;
+		foreach (SyberioWheel wheel in car.Controls.wheels) wheel.GripScale = gripScale;
+		Input.SetAxis("Steering", 1);
+		EngineHost.Step(15);
+		return Vector3.Angle(Vector3.forward, car.transform.forward);
+	}
+
+	[Fact]
+	public void LessGripTurnsTheCarLess()
+	{
+		float full = TurnWithGrip(1), low = TurnWithGrip(0.3f);
+		Assert.True(full > 2 * low);
+		Assert.True(low > 0);
+	}
+
+	[Fact]
+	public void ThrottleBackReversesOnceStoppedAndForwardBrakesFirst()
+	{
+		Race();
+		Input.SetAxis("Throttle_Android", -1);
+		EngineHost.Step(30);
+		Assert.Equal(0, car.Controls.Drivetrain.gear);
+		Assert.True(ForwardSpeed < -1);
+		Input.SetAxis("Throttle_Android", 1);
+		EngineHost.Step(2);   // input is read after the frame's physics steps
+		Assert.Equal(0, car.Controls.Drivetrain.gear);
+		Assert.Equal(1, car.Controls.BrakeAmount);
+		EngineHost.Step(30);
+		Assert.Equal(2, car.Controls.Drivetrain.gear);
+		Assert.True(ForwardSpeed > 1);
+	}
+
+	[Fact]
+	public void OnlyASlidingWheelLaysSkidMarksAndParticles()
+	{
+		Race();
+		SyberioSkidmarks marks = (SyberioSkidmarks)Object.FindObjectOfType(typeof(SyberioSkidmarks));
+		Mesh mesh = marks.GetComponent<MeshFilter>().mesh;
+		Input.SetAxis("Throttle_Android", 0.3f);
+		EngineHost.Step(30);
+		Assert.Equal(0, mesh.vertices.Length);
+		Assert.Equal(0, marks.DefaultContactParticleSystem.particleEmitter.particleCount);
+		car.rigidbody.velocity = car.transform.forward * 15;
+		Input.SetAxis("Handbrake", 1);
+		EngineHost.Step(10);
+		Assert.True(car.Controls.wheels[2].Slide > 0);
+		Assert.True(mesh.vertices.Length > 0);
+		Assert.True(marks.DefaultContactParticleSystem.particleEmitter.particleCount > 0);
+	}
+}
