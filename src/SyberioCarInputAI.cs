@@ -82,6 +82,8 @@ public class SyberioCarInputAI : Vehicle, ISyberioTrainable<SyberioCarInputAI>
     [SerializeField] private float steeringValue;
     [SerializeField] private float throttleValue;
 
+    private float epochStartProgress;
+
     #endregion
 
     #region properties
@@ -841,11 +843,23 @@ public class SyberioCarInputAI : Vehicle, ISyberioTrainable<SyberioCarInputAI>
 
     public void PrepareForNextEpoch(int epoch)
     {
-
+        // The new values start from a clean stuck measure and a freshly chosen path node.
+        stuck = 0.0f;
+        ResetPathFollowing();
     }
 
     public float GetScore()
     {
-        return 0.0f;
+        // Progress counts the checkpoints passed since the start (laps done times the track's
+        // checkpoint count, plus the checkpoints of this lap), each worth more than the metres
+        // between two, less the metres left to the next one. The score is the progress made since
+        // the last call, which starts the next epoch's count. The car is fetched here because Start
+        // has not run on a disabled input.
+        SyberioCar car = GetComponent<SyberioCar>();
+        float progress = ((car.CurrentLap - 1) * FindObjectsOfType(typeof(SyberioCheckPoint)).Length + car.NextCheckPointValue - 1) * 1000.0f
+            - Mathf.Sqrt(car.DistanceToNextCheckPoint());
+        float score = progress - epochStartProgress;
+        epochStartProgress = progress;
+        return score;
     }
 }

@@ -1,0 +1,130 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// Power-ups on the first track: the shockwave's push, the homing missile's steerings, and the AI's avoidance of cars.
+[Collection("engine")]
+public class PowerUpTests
+{
+	GRacerCar[] cars;
+
+	// Loads the track with the race already started.
+	void Race()
+	{
+		EngineHost.Reset();
+		Scenes.Register(new Options());
+		EngineHost.LoadFirstScene("Track01_Mobile_02");
+		EngineHost.Step();
+		SyberioRace.Instance.TimeToStart = 0;
+		EngineHost.Step(2);
+		cars = Array.ConvertAll(SyberioRace.Instance.Cars, c => (GRacerCar)c);
+	}
+
+	static void Use(GRacerCar car, EPowerUpType type)
+	{
+		car.UseCollectable(type);
+		car.UsePowerUp(Array.IndexOf(car.powerUps, type));
+	}
+
+	static readonly Scenes.Loop loop = Scenes.TrackLoop(1);
+
+	// On the track at distance s along it and side metres to its right, heading along it at speed.
+	static void Put(Component thing, float s, float side, float speed = 0)
+	{
+		Quaternion rot;
+		thing.transform.position = loop.At(s, side, 0.5f, out rot);
+		thing.transform.rotation = rot;
+		thing.rigidbody.velocity = rot * new Vector3(0, 0, speed);
+		thing.rigidbody.angularVelocity = Vector3.zero;
+	}
+
+	static Vector3 Flat(Vector3 v) { v.y = 0; return v; }
+
+	static float Away(GRacerCar car, Vector3 from)
+	{
+		return Vector3.Dot(car.rigidbody.velocity, Flat(car.transform.position - from).normalized);
+	}
+
+	[Fact]
+	public void ShockwavePushesCarsAwaySparingItsOwnerAndAShieldedCarJustHit()
+	{
+		Race();
+		GRacerCar owner = cars[0], plain = cars[1], shieldedHit = cars[2], shieldedFresh = cars[3];
+		for (int i = 0; i < 4; i++) Put(cars[i], 20 + (i / 2) * 8, (i % 2) * 8 - 4);
+		Use(shieldedHit, EPowerUpType.Shield);
+		Use(shieldedFresh, EPowerUpType.Shield);
+		shieldedHit.powerupForceLastHitTimer = 1;
+		Assert.True(shieldedHit.IsShielded && shieldedFresh.IsShielded);
+		Vector3 centre = owner.transform.position;
+
+		Use(owner, EPowerUpType.Shockwave);
+		EngineHost.Step(2);   // the blast in its Start, the change of speed at the next fixed step
+
+		Assert.Equal(EPowerUpType.None, owner.PowerUp1);
+		Assert.Equal(1, owner.NumberPowerupsUsed);
+		Assert.True(Away(plain, centre) > 3);
+		Assert.True(Away(shieldedFresh, centre) > 3);   // a shield without a recent hit does not protect
+		Assert.True(shieldedFresh.powerupForceLastHitTimer > 1);
+		Assert.True(Flat(owner.rigidbody.velocity).magnitude < 1);
+		Assert.True(Flat(shieldedHit.rigidbody.velocity).magnitude < 1);
+	}
+
+	[Fact]
+	public void HomingMissileTurnsToItsTargetAndFliesStraightWithoutOne()
+	{
+		Race();
+		GRacerCar target = cars[1];
+		Put(target, 120, 0);
+		UnityEngine.Object prefab = Resources.Load("Prefabs/Powerups/MissileMobile", typeof(GameObject));
+		var homing = ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<SyberioHomingMissile>();
+		var straight = ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<SyberioHomingMissile>();
+		Quaternion along;
+		loop.At(20, 0, 0, out along);
+		Put(homing, 20, -40);
+		Put(straight, 20, 40);
+		homing.SetTargetAndPath(target, null);
+		straight.SetTargetAndPath(null, null);
+		Assert.Equal(1, target.TargetingMissileCount);
+		Assert.True(straight.GetComponent<SyberioSteerForward>().enabled);
+		Assert.False(homing.GetComponent<SyberioSteerForward>().enabled);
+
+		EngineHost.Step(10);
+
+		Vector3 toTarget = target.transform.position - homing.transform.position;
+		Assert.True(Vector3.Angle(Flat(homing.transform.forward), Flat(toTarget)) < 5);
+		Assert.True(Vector3.Angle(Flat(straight.transform.forward), along * Vector3.forward) < 1);
+	}
+
+	[Fact]
+	public void TargetSteeringAimsAtTheTargetPlusOffset()
+	{
+		Race();
+		var steer = new GameObject("seeker").AddComponent<SyberioSteerForTarget>();
+		steer.Target = cars[0].transform;
+		steer.offset = new Vector3(0, 5, 0);
+		Vector3 expected = (cars[0].transform.position + steer.offset).normalized;
+		Assert.True((steer.Force - expected).magnitude < 1e-4f);
+	}
+
+	// The AI driving the player's car (near the camera) meets a car ahead: it steers to the side away from it.
+	float SteeringPastCarAt(float side)
+	{
+		Race();
+		GRacerCar driver = (GRacerCar)SyberioRace.Instance.PlayerCar;
+		GRacerCar other = Array.Find(cars, c => c != driver);
+		driver.SetAiEnabled(true);
+		foreach (GRacerCar c in cars)
+			if (c != driver && c != other) c.gameObject.active = false;
+		Put(driver, 20, 0, 18);
+		Put(other, 32, side, 18);
+		EngineHost.Step(6);
+		return driver.AIInput.LastSteering;
+	}
+
+	[Fact]
+	public void AiSteersAwayFromACarAheadOnEitherSide()
+	{
+		Assert.True(SteeringPastCarAt(-1.5f) > 0.05f);
+		Assert.True(SteeringPastCarAt(1.5f) < -0.05f);
+	}
+}
