@@ -14,7 +14,8 @@ public class GRacerRace : SyberioRace
 	{
 		AstonMartin,
 		GT40,
-		Count
+		Count,
+		ComingSoon // the menu's placeholder car: past Count, so never spawned
 	}
 	
 	public enum ETracks

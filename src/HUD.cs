@@ -191,7 +191,10 @@ public class HUD : MonoBehaviour
 	
 	public void displayAchievement(string achievementName, Texture achievementIcon)
 	{
-		
+		achievementNames.Add(achievementName);
+		achievementIcons.Add(achievementIcon);
+		achievementDisplayTime = 0.0f;
+		isDisplayingAchievement = true;
 	}
 	
 	void Update()
@@ -295,7 +298,7 @@ public class HUD : MonoBehaviour
 					// The flip prompt appears only after the car has been recovering for more than
 					// cFlipRecoveringWaitTime (2 s).
 					if(targetCar.isFlipRecovering && targetCar.flipRecoveringTime > cFlipRecoveringWaitTime) {
-						if(false == targetCarInput.PhoneControllerEnabled) {
+						if(false == targetCar.HumanInput.PhoneControllerEnabled) {
 							GUI.Label(new Rect(450, 450, 410, 50), "TOUCH TO FLIP", StyleWrongWay);
 						} else {
 							GUI.Label(new Rect(310, 450, 700, 50), "PRESS TRIANGLE TO FLIP", StyleWrongWay);
@@ -365,32 +368,32 @@ public class HUD : MonoBehaviour
 					// nothing.
 					switch (targetCar.powerUps[0])
 					{
-						case SyberioGRacerCar.EPowerUp.Boost:
+						case EPowerUpType.Boost:
 							GUI.DrawTexture(LeftPowerUpRect, PowerupBoost, ScaleMode.ScaleToFit, true, 0);
 							break;
-						case SyberioGRacerCar.EPowerUp.Homing:
+						case EPowerUpType.Homing:
 							GUI.DrawTexture(LeftPowerUpRect, PowerupHoming, ScaleMode.ScaleToFit, true, 0);
 							break;
-						case SyberioGRacerCar.EPowerUp.Shock:
+						case EPowerUpType.Shockwave:
 							GUI.DrawTexture(LeftPowerUpRect, PowerupShock, ScaleMode.ScaleToFit, true, 0);
 							break;
-						case SyberioGRacerCar.EPowerUp.Shield:
+						case EPowerUpType.Shield:
 							GUI.DrawTexture(LeftPowerUpRect, PowerupShield, ScaleMode.ScaleToFit, true, 0);
 							break;
 					}
 
 					switch (targetCar.powerUps[1])
 					{
-						case SyberioGRacerCar.EPowerUp.Boost:
+						case EPowerUpType.Boost:
 							GUI.DrawTexture(RightPowerUpRect, PowerupBoost, ScaleMode.ScaleToFit, true, 0);
 							break;
-						case SyberioGRacerCar.EPowerUp.Homing:
+						case EPowerUpType.Homing:
 							GUI.DrawTexture(RightPowerUpRect, PowerupHoming, ScaleMode.ScaleToFit, true, 0);
 							break;
-						case SyberioGRacerCar.EPowerUp.Shock:
+						case EPowerUpType.Shockwave:
 							GUI.DrawTexture(RightPowerUpRect, PowerupShock, ScaleMode.ScaleToFit, true, 0);
 							break;
-						case SyberioGRacerCar.EPowerUp.Shield:
+						case EPowerUpType.Shield:
 							GUI.DrawTexture(RightPowerUpRect, PowerupShield, ScaleMode.ScaleToFit, true, 0);
 							break;
 					}

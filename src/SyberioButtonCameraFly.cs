@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Moves and turns a camera from four private flags; nothing shown here sets them, so Update does
-/// nothing until they are set.
+/// Moves and turns a camera from four private flags, set while their OnGUI buttons are held; touch
+/// drags turn it too.
 /// </summary>
 public class SyberioButtonCameraFly : MonoBehaviour {
 	
@@ -18,6 +18,7 @@ public class SyberioButtonCameraFly : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+		CheckiPhoneTouch();
 		// Back wins over forward when both flags are set, and left wins over right, so a frame
 		// never cancels itself out.
 		if(movingBack){
@@ -37,6 +38,10 @@ public class SyberioButtonCameraFly : MonoBehaviour {
 	
 	private void OnGUI()
 	{
+		movingForward = GUI.RepeatButton(new Rect(70, Screen.height - 130, 60, 60), "forward");
+		movingBack = GUI.RepeatButton(new Rect(70, Screen.height - 70, 60, 60), "back");
+		rotatingLeft = GUI.RepeatButton(new Rect(10, Screen.height - 70, 60, 60), "left");
+		rotatingRight = GUI.RepeatButton(new Rect(130, Screen.height - 70, 60, 60), "right");
 	}
 	
 	/// <summary>

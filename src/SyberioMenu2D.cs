@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Shows the 2D overlay picked by the static Menu2DInt: 0 none, 1 options, 2 help, 3 about.
+/// Shows the 2D overlay picked by the static Menu2DInt: 0 none, 1 options, 2 help, 3 about, 4
+/// leaderboards, 5 achievements.
 /// </summary>
 public class SyberioMenu2D : MonoBehaviour {
 
@@ -9,7 +10,9 @@ public class SyberioMenu2D : MonoBehaviour {
         None,
         Options,
         Help,
-        About
+        About,
+        Leaderboards,
+        Achievements
     }
     /// <summary>
     /// Static, so every instance and other scripts share one current overlay.
@@ -112,6 +115,12 @@ public class SyberioMenu2D : MonoBehaviour {
                 break;
             case (int)Menu2D.About:
                 credits.Enable();
+                break;
+            case (int)Menu2D.Leaderboards:
+                leaderboard.enable();
+                break;
+            case (int)Menu2D.Achievements:
+                achievementBoard.enable();
                 break;
         }
     }

@@ -162,7 +162,7 @@ public class SyberioMenuLeaderboard : MonoBehaviour
                 int secondSpacePos = line.IndexOf(" ", firstSpacePos + 1);
                 if (secondSpacePos >= 0)
                 {
-                    name = line.Substring(firstSpacePos, secondSpacePos - 1);
+                    name = line.Substring(firstSpacePos + 1, secondSpacePos - firstSpacePos - 1);
                     names.Add(name);
                     value = line.Substring(secondSpacePos);
                     if (leaderBoardToView == 1 || leaderBoardToView == 2)

@@ -20,6 +20,8 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 	public AudioClip BackgroundMusic;
 	public float BackgroundMusicVolume = 0.1f;
 	public static int CurrentView;
+	public const int Menu_CarMainSelection = 0, Menu_ChooseTrackTrack = 1, Menu_ChooseTrackTheme = 2;
+	public const int Menu_SingleRaceCarSelection = 3, Menu_TimeTrialCarSelection = 4, Menu_MultiplayerCarSelection = 5, Menu_TrackEditMainMenu = 6;
 	public int currentButton;
 	
 	public TextMesh goldTimeReadout;
@@ -113,8 +115,12 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 			CurrentView = 0;
 			break;
 		case 6:
+            SyberioMenu2D.Menu2DInt = 4;
+            Debug.Log("Player clicked the leaderboards button");
 			break;
 		case 7:
+            SyberioMenu2D.Menu2DInt = 5;
+            Debug.Log("Player clicked the achievements button");
 			break;
 		case 8:
 			// Each field the options screen can change is copied into the session's tmp fields, so

@@ -9,7 +9,7 @@ public class SyberioSQLScoreboard : SyberioLazySingletonComponent<SyberioSQLScor
 	
 	private HUD gameHUD = null;
     public bool showDebugConsole = false;
-	private string baseUrl = "http://scores.example/GoogleRacer/SyberioBuzzingScoreboardServer.php";
+	public string baseUrl = "http://scores.example/GoogleRacer/SyberioBuzzingScoreboardServer.php";
 	private string leaderboardData = string.Empty;
 	private string achievementData = string.Empty;
     private string possibleAchievementData = string.Empty;
@@ -101,8 +101,8 @@ public class SyberioSQLScoreboard : SyberioLazySingletonComponent<SyberioSQLScor
 	}
 	
 	public void bufferLeaderBoard(int leaderboardNumber){
-		
-		
+		WWW www = new WWW(baseUrl + "?action=getLeaderBoard&leaderboardNumber=" + leaderboardNumber + "&playerName=" + playerName + "&OAuthKey=" + OAuthKey);
+		StartCoroutine(waitForServerData(www, DataType.leaderboard));
 	}
 	
 	/// <summary>
@@ -121,8 +121,8 @@ public class SyberioSQLScoreboard : SyberioLazySingletonComponent<SyberioSQLScor
 	}
 	
 	public void bufferAchievements(){
-		
-		
+		WWW www = new WWW(baseUrl + "?action=getAchievements&playerName=" + playerName + "&OAuthKey=" + OAuthKey);
+		StartCoroutine(waitForServerData(www, DataType.achievement));
 	}
 	
 	public string getAchievements(){
@@ -137,8 +137,8 @@ public class SyberioSQLScoreboard : SyberioLazySingletonComponent<SyberioSQLScor
 	}
 	
 	public void bufferPossibleAchievements() {
-		
-		
+		WWW www = new WWW(baseUrl + "?action=getPossibleAchievements&playerName=" + playerName + "&OAuthKey=" + OAuthKey);
+		StartCoroutine(waitForServerData(www, DataType.possibleAchievement));
 	}
 	
 	public string getPossibleAchievements(){
@@ -152,13 +152,11 @@ public class SyberioSQLScoreboard : SyberioLazySingletonComponent<SyberioSQLScor
 	}
 	
 	public void addToLeaderBoard(int leaderBoardNumber, float scoreValue){
-		
-        
+		new WWW(baseUrl + "?action=addToLeaderBoard&leaderboardNumber=" + leaderBoardNumber + "&scoreValue=" + scoreValue + "&playerName=" + playerName + "&OAuthKey=" + OAuthKey);
 	}
 	
 	public void accumulateInLeaderBoard(int leaderBoardNumber, float additiveValue){
-		
-        
+		new WWW(baseUrl + "?action=accumulateInLeaderBoard&leaderboardNumber=" + leaderBoardNumber + "&additiveValue=" + additiveValue + "&playerName=" + playerName + "&OAuthKey=" + OAuthKey);
 	}
 	
 	public void addAchievement(string achievementName){
@@ -176,7 +174,7 @@ public class SyberioSQLScoreboard : SyberioLazySingletonComponent<SyberioSQLScor
         }
         // Spaces become %20 so the name can go into a URL query.
         achievementName = achievementName.Replace(" ", "%20");
-		
+		new WWW(baseUrl + "?action=addAchievement&achievementName=" + achievementName + "&playerName=" + playerName + "&OAuthKey=" + OAuthKey);
 	}
 	
 	#region Debugging
