@@ -93,6 +93,7 @@ namespace UnityEngine
 			if (value is Object) return map.TryGetValue(value, out mapped) ? mapped : value;
 			if (map.TryGetValue(value, out mapped)) return mapped;
 			Type type = value.GetType();
+			if (value is Array grid && grid.Rank > 1) return grid.Clone();
 			if (value is Array array)
 			{
 				Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
