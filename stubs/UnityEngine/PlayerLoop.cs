@@ -24,6 +24,7 @@ namespace UnityEngine
 			PlayerLoop.sceneObjects.Clear();
 			PlayerLoop.behaviours.Clear();
 			PlayerLoop.pendingAwake.Clear();
+			PlayerLoop.sourcesToWake.Clear();
 			PlayerLoop.destroyQueue.Clear();
 			PlayerLoop.prefabs.Clear();
 			PlayerLoop.sceneNames.Clear();
@@ -45,6 +46,7 @@ namespace UnityEngine
 			FrameDeltaTime = 1f / 30f;
 			MouseTarget = null;
 			QuitRequested = false;
+			QualitySettings.currentLevel = QualityLevel.Good;
 		}
 		static void MarkDestroyed(GameObject go)
 		{
@@ -96,6 +98,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> sceneObjects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<MonoBehaviour> pendingAwake = new List<MonoBehaviour>();
+		internal static readonly List<AudioSource> sourcesToWake = new List<AudioSource>();
 		internal static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
 		internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 		internal static readonly List<string> sceneNames = new List<string>();
@@ -125,8 +128,16 @@ namespace UnityEngine
 			GUI.InternalBeginFrame();
 			foreach (MonoBehaviour mb in behaviours.ToArray()) { GUI.InternalBeginOnGUI(); CallIfRunnable(mb, "OnGUI"); }
 			GUI.InternalEndFrame();
+			PlayOnAwake();
 			ProcessDestroyQueue();
 			if (pendingLevel >= 0) LoadNow(pendingLevel);
+		}
+
+		// As the engine: a source set to play on awake starts once it is in the scene, with the clip it holds by then.
+		static void PlayOnAwake()
+		{
+			foreach (AudioSource s in sourcesToWake.ToArray()) if (s && s.enabled && s.playOnAwake && s.clip != null) s.Play();
+			sourcesToWake.Clear();
 		}
 
 		static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.awoken && mb.enabledFlag && mb.owner.activeFlag; }
@@ -179,11 +190,15 @@ namespace UnityEngine
 		{
 			sceneObjects.Add(go);
 			foreach (Component c in go.components)
+			{
 				if (c is MonoBehaviour mb) { behaviours.Add(mb); added.Add(mb); }
+				if (c is AudioSource source) sourcesToWake.Add(source);
+			}
 			foreach (Transform child in go.transform.children) Register(child.gameObject, added);
 		}
 		internal static void ComponentAdded(Component c)
 		{
+			if (!c.owner.isAsset && c is AudioSource source) sourcesToWake.Add(source);
 			if (c.owner.isAsset || !(c is MonoBehaviour mb)) return;
 			behaviours.Add(mb);
 			Wake(mb);
