@@ -44,7 +44,6 @@ namespace UnityEngine
 		readonly byte[] data;
 		internal TextAsset(string name, byte[] data) { this.name = name; this.data = data; }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(data); } }
-		public byte[] bytes { get { return data; } }
 	}
 
 	public static class Resources
@@ -74,16 +73,13 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { EngineHost.Write("Error: " + Text(message)); }
 		public static void LogException(Exception exception) { EngineHost.Write("Exception: " + exception); }
-		// Editor-only line drawing: nothing to see without a scene view.
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
 	}
 
 	public static class Time
 	{
-		internal static double timeD, fixedTimeD, levelLoadTimeD, realTimeD;
+		internal static double timeD, fixedTimeD, levelLoadTimeD;
 		static float frameDelta;
 		static bool inFixedStep;
 
@@ -92,13 +88,11 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static float timeSinceLevelLoad { get { return (float)((inFixedStep ? fixedTimeD : timeD) - levelLoadTimeD); } }
-		public static float realtimeSinceStartup { get { return (float)realTimeD; } }
 		public static int frameCount { get; private set; }
 
 		internal static void BeginFrame(float unscaledDelta)
 		{
 			frameCount++;
-			realTimeD += unscaledDelta;
 			frameDelta = unscaledDelta * timeScale;
 			timeD += frameDelta;
 		}
@@ -113,7 +107,7 @@ namespace UnityEngine
 		internal static void LevelLoaded() { levelLoadTimeD = timeD; }
 		internal static void ResetClock()
 		{
-			timeD = fixedTimeD = levelLoadTimeD = realTimeD = 0;
+			timeD = fixedTimeD = levelLoadTimeD = 0;
 			frameDelta = 0;
 			inFixedStep = false;
 			frameCount = 0;

@@ -1,29 +1,25 @@
 // Stand-in for the engine's audio (AudioSource, AudioClip, AudioListener): keeps its settings and plays nothing; a source counts as playing for its clip's length of game time.
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic }
 
     public class AudioClip : Object
     {
         public float length;
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1f;
-        public static bool pause;
-    }
+    public class AudioListener : Behaviour { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f;
-        public bool loop, mute, playOnAwake = true;
+        public bool loop, playOnAwake = true;
         public AudioRolloffMode rolloffMode;
         bool playing;
         float startTime, oneShotEnd = float.NegativeInfinity;
 
-        // Playing from Play until Stop/Pause or until the clip is done (never done when looping); one-shots count too.
+        // Playing from Play until Stop or until the clip is done (never done when looping); one-shots count too.
         public bool isPlaying
         {
             get
@@ -35,7 +31,6 @@ namespace UnityEngine
 
         public void Play() { playing = true; startTime = Time.time; }
         public void Stop() { playing = false; oneShotEnd = float.NegativeInfinity; }
-        public void Pause() { playing = false; }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {

@@ -17,7 +17,6 @@ namespace UnityEngine
 	{
 		internal bool done;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
 	}
 
 	/// <summary>A running routine: nested IEnumerators run inside it; it waits on what it yields.</summary>

@@ -4,37 +4,9 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum ScaleMode { StretchToFill, ScaleToFit }
 
-    public class Font : Object { }
-
-    public class GUIStyleState
-    {
-        public Color textColor = Color.black;
-        public Texture2D background;
-    }
-
-    public class GUIStyle
-    {
-        public string name = "";
-        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
-        public Font font;
-        public int fontSize;
-        public FontStyle fontStyle;
-        public TextAnchor alignment;
-        public bool wordWrap;
-        public GUIStyle() { }
-        public GUIStyle(GUIStyle other)
-        {
-            name = other.name; font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle;
-            alignment = other.alignment; wordWrap = other.wordWrap;
-            normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
-            hover = new GUIStyleState { textColor = other.hover.textColor, background = other.hover.background };
-            active = new GUIStyleState { textColor = other.active.textColor, background = other.active.background };
-        }
-    }
+    public class GUIStyle { }
 
     /// <summary>One control of the last OnGUI pass; rect is in screen pixels, top-left origin (after GUI.matrix and scroll views).</summary>
     public class GUIRecord
@@ -77,7 +49,6 @@ namespace UnityEngine
         public static Matrix4x4 matrix = Matrix4x4.identity;
         public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
         public static bool changed, enabled = true;
-        public static int depth;
 
         struct Clip { public Vector2 offset; public Rect screen; }
         static readonly Stack<Clip> clips = new Stack<Clip>();
@@ -126,7 +97,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static void Label(Rect position, string text) { Label(position, text, null); }
         public static void Label(Rect position, string text, GUIStyle style) { Record("Label", position, text); }
         public static void Box(Rect position, string text) { Box(position, text, null); }
         public static void Box(Rect position, string text, GUIStyle style) { Record("Box", position, text); }
@@ -150,7 +120,6 @@ namespace UnityEngine
         }
 
         // Each cell is recorded ("Toolbar", the selected one "Toolbar*"); a click on a cell selects it.
-        public static int Toolbar(Rect position, int selected, string[] texts) { return Toolbar(position, selected, texts, null); }
         public static int Toolbar(Rect position, int selected, string[] texts, GUIStyle style)
         {
             int result = selected;
@@ -181,7 +150,6 @@ namespace UnityEngine
             return value;
         }
 
-        public static string TextField(Rect position, string text) { return TextField(position, text, -1); }
         public static string TextField(Rect position, string text, int maxLength)
         {
             Vector2 p;

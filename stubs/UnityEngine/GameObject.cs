@@ -17,10 +17,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { PlayerLoop.EnterScene(this); }
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 		// Unregistered object: Instantiate and CreatePrefab place it themselves.
 		internal GameObject(string name, bool unregistered)
 		{
@@ -31,7 +27,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return cachedTransform; } }
-		public GameObject gameObject { get { return this; } }
 
 		// Engine 3.x semantics: the object's own flag; setting it does not touch the children.
 		public bool active
@@ -45,8 +40,7 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (needed != null && GetComponent(needed) == null) AddComponent(needed);
+				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.gameObject = this;
 			components.Add(c);
@@ -83,7 +77,6 @@ namespace UnityEngine
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return ToArray<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			var found = new List<Component>();
@@ -115,7 +108,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		// ---- scene lookups (active scene objects only) ----
 		public static GameObject Find(string name)
@@ -145,11 +137,8 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 	}
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }

@@ -54,7 +54,6 @@ namespace UnityEngine
 		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
 		public static bool GetKeyDown(KeyCode key) { return keysNow.Contains(key) && !keysBefore.Contains(key); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-		public static bool GetMouseButton(int button) { return mouseNow[button]; }
 		public static bool GetMouseButtonDown(int button) { return mouseNow[button] && !mouseBefore[button]; }
 		public static bool GetMouseButtonUp(int button) { return !mouseNow[button] && mouseBefore[button]; }
 		public static Vector3 mousePosition { get { return mousePos; } }
@@ -101,19 +100,11 @@ namespace UnityEngine
 		public int tapCount;
 	}
 
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3 }
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-		Insert = 277, Home = 278, End = 279, PageUp = 280, PageDown = 281,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
-		Mouse0 = 323, Mouse1, Mouse2,
-		JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3
+		Return = 13, Escape = 27, Space = 32, Alpha0 = 48, Alpha7 = 55, Alpha8, Alpha9, A = 97, C = 99, X = 120,
+		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
 	}
 }

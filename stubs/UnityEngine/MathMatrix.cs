@@ -44,11 +44,7 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
-
-		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
 
 		/// <summary>Translation * rotation * scale.</summary>
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -60,25 +56,6 @@ namespace UnityEngine
 			m.m02 = c2.x; m.m12 = c2.y; m.m22 = c2.z;
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z; m.m33 = 1f;
 			return m;
-		}
-
-		public static Matrix4x4 Scale(Vector3 v)
-		{
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; m.m33 = 1f;
-			return m;
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 t = new Matrix4x4();
-				for (int r = 0; r < 4; r++)
-					for (int c = 0; c < 4; c++)
-						t[r, c] = this[c, r];
-				return t;
-			}
 		}
 
 		/// <summary>The inverse by cofactors; the zero matrix when this one is singular.</summary>
@@ -113,47 +90,12 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Full projective transform of a point (divides by w).</summary>
-		public Vector3 MultiplyPoint(Vector3 v)
-		{
-			Vector3 r = MultiplyPoint3x4(v);
-			float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
-			w = 1f / w;
-			return new Vector3(r.x * w, r.y * w, r.z * w);
-		}
-
 		public Vector3 MultiplyPoint3x4(Vector3 v)
 		{
 			return new Vector3(
 				m00 * v.x + m01 * v.y + m02 * v.z + m03,
 				m10 * v.x + m11 * v.y + m12 * v.z + m13,
 				m20 * v.x + m21 * v.y + m22 * v.z + m23);
-		}
-
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
-		}
-
-		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-		{
-			Matrix4x4 m = new Matrix4x4();
-			for (int r = 0; r < 4; r++)
-				for (int c = 0; c < 4; c++)
-					m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
-			return m;
-		}
-
-		public static Vector4 operator *(Matrix4x4 a, Vector4 v)
-		{
-			return new Vector4(
-				a.m00 * v.x + a.m01 * v.y + a.m02 * v.z + a.m03 * v.w,
-				a.m10 * v.x + a.m11 * v.y + a.m12 * v.z + a.m13 * v.w,
-				a.m20 * v.x + a.m21 * v.y + a.m22 * v.z + a.m23 * v.w,
-				a.m30 * v.x + a.m31 * v.y + a.m32 * v.z + a.m33 * v.w);
 		}
 
 		public static bool operator ==(Matrix4x4 a, Matrix4x4 b)

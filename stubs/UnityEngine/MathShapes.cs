@@ -1,5 +1,4 @@
 // Stand-in for the engine's Rect, Bounds and Ray.
-using System;
 using System.Globalization;
 
 namespace UnityEngine
@@ -9,8 +8,6 @@ namespace UnityEngine
 		float m_XMin, m_YMin, m_Width, m_Height;
 
 		public Rect(float left, float top, float width, float height) { m_XMin = left; m_YMin = top; m_Width = width; m_Height = height; }
-
-		public static Rect MinMaxRect(float left, float top, float right, float bottom) { return new Rect(left, top, right - left, bottom - top); }
 
 		public float x { get { return m_XMin; } set { m_XMin = value; } }
 		public float y { get { return m_YMin; } set { m_YMin = value; } }
@@ -24,7 +21,6 @@ namespace UnityEngine
 
 		/// <summary>True when the point lies inside: left and top edges included, right and bottom excluded.</summary>
 		public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
-		public bool Contains(Vector3 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
 
 		public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
 		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
@@ -49,45 +45,11 @@ namespace UnityEngine
 		public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
 		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
 		public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
-		public void Expand(float amount) { m_Extents += new Vector3(amount, amount, amount) * 0.5f; }
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
 
 		public bool Intersects(Bounds bounds)
 		{
 			Vector3 aMin = min, aMax = max, bMin = bounds.min, bMax = bounds.max;
 			return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
-		}
-
-		/// <summary>Squared distance from the point to the box (0 inside).</summary>
-		public float SqrDistance(Vector3 point) { return (ClosestPoint(point) - point).sqrMagnitude; }
-
-		public Vector3 ClosestPoint(Vector3 point) { return Vector3.Max(min, Vector3.Min(max, point)); }
-
-		/// <summary>Slab test; distance is where the ray enters the box (0 when it starts inside).</summary>
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tMin = 0f, tMax = float.PositiveInfinity;
-			Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Mathf.Abs(d[i]) < 1E-12f)
-				{
-					if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
-					continue;
-				}
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				tMin = Mathf.Max(tMin, t1);
-				tMax = Mathf.Min(tMax, t2);
-				if (tMin > tMax) { distance = 0f; return false; }
-			}
-			distance = tMin;
-			return true;
 		}
 
 		public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
@@ -102,8 +64,6 @@ namespace UnityEngine
 		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
 		/// <summary>Always kept normalized, as the engine does.</summary>
 		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-
-		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
 
 		public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
 	}

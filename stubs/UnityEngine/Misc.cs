@@ -8,11 +8,6 @@ namespace UnityEngine
     {
         public static Color color = Color.white;
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 
     public static class iPhoneUtils
@@ -25,7 +20,7 @@ namespace UnityEngine
         public static bool screenCanDarken = true;
     }
 
-    public enum QualityLevel { Fastest, Fast, Simple, Good, Beautiful, Fantastic }
+    public enum QualityLevel { Fastest, Fast, Simple, Good, Beautiful }
 
     public static class QualitySettings
     {
@@ -33,7 +28,7 @@ namespace UnityEngine
     }
 
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     public class AnimationClip : Object
     {
@@ -47,14 +42,12 @@ namespace UnityEngine
         public string name;
         public AnimationClip clip;
         public WrapMode wrapMode;
-        public float weight = 1f;
         float m_Speed = 1f, baseTime, startedAt;
         internal bool playing;
 
         public static implicit operator bool(AnimationState s) { return s != null; }
 
         public float length { get { return clip != null ? clip.length : 0f; } }
-        public bool enabled { get { return playing; } set { if (value) owner.Play(name); else Stop(); } }
 
         float Raw { get { return playing ? baseTime + (Time.time - startedAt) * m_Speed : baseTime; } }
         bool Endless { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever; } }
@@ -69,7 +62,6 @@ namespace UnityEngine
             }
             set { baseTime = value; startedAt = Time.time; }
         }
-        public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
         public float speed { get { return m_Speed; } set { baseTime = Raw; startedAt = Time.time; m_Speed = value; } }
 
         // A clip played once stops when its time runs past either end.
@@ -92,7 +84,6 @@ namespace UnityEngine
     public class Animation : Behaviour, IEnumerable
     {
         public AnimationClip clip;
-        public bool playAutomatically = true;
         public WrapMode wrapMode;
         List<AnimationState> states = new List<AnimationState>();
 
@@ -120,10 +111,6 @@ namespace UnityEngine
             get { foreach (AnimationState s in States()) if (s.name == name) return s; return null; }
         }
 
-        public bool isPlaying { get { foreach (AnimationState s in States()) if (s.IsPlaying) return true; return false; } }
-        public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.IsPlaying; }
-
-        public bool Play() { return clip != null && Play(clip.name); }
         public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
         {
             AnimationState s = this[animation];
@@ -132,10 +119,6 @@ namespace UnityEngine
             s.Start();
             return true;
         }
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
-
-        public void Stop() { foreach (AnimationState s in States()) s.Stop(); }
-        public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.Stop(); }
 
         public IEnumerator GetEnumerator() { return States().GetEnumerator(); }
     }

@@ -14,7 +14,6 @@ namespace UnityEngine
 		string objectName = "";
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
-		public int GetInstanceID() { return instanceId; }
 
 		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 		public static bool operator ==(Object a, Object b)
@@ -124,8 +123,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (obj) PlayerLoop.QueueDestroy(obj, t); }
 		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { if (obj) PlayerLoop.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;

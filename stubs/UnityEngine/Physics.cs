@@ -1,16 +1,10 @@
 // Stand-in for the engine's physics: Physics queries, Rigidbody integration (no gravity, no collision response), colliders, contacts and trigger/collision messages.
-using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-
-    public class PhysicMaterial : Object
-    {
-        public float dynamicFriction = 0.4f, staticFriction = 0.4f, bounciness;
-    }
 
     public struct RaycastHit
     {
@@ -36,7 +30,6 @@ namespace UnityEngine
         public Rigidbody rigidbody;
         public Collider collider;
         public ContactPoint[] contacts;
-        public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider.transform; } }
         public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; } }
     }
 
@@ -46,19 +39,16 @@ namespace UnityEngine
         bool sleeping;
         public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
         public Vector3 centerOfMass;
-        public bool isKinematic, useGravity = true, freezeRotation;
+        public bool isKinematic, freezeRotation;
 
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; sleeping = false; } }
         public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; sleeping = false; } }
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
         public void MovePosition(Vector3 p) { transform.position = p; }
         public void MoveRotation(Quaternion q) { transform.rotation = q; }
         public void Sleep() { m_Velocity = m_AngularVelocity = accel = deltaV = angAccel = deltaW = Vector3.zero; sleeping = true; }
-        public void WakeUp() { sleeping = false; }
-        public bool IsSleeping() { return sleeping; }
 
         public Vector3 GetPointVelocity(Vector3 worldPoint)
         {
@@ -77,8 +67,6 @@ namespace UnityEngine
                 default: deltaV += force; break;
             }
         }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
 
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
@@ -88,7 +76,6 @@ namespace UnityEngine
             Vector3 w = massScaled ? ApplyInverseInertia(torque) : torque;
             if (mode == ForceMode.Force || mode == ForceMode.Acceleration) angAccel += w; else deltaW += w;
         }
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(torque), mode); }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {
@@ -177,7 +164,6 @@ namespace UnityEngine
         bool m_Enabled = true;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool isTrigger;
-        public PhysicMaterial material, sharedMaterial;
 
         public Rigidbody attachedRigidbody
         {
@@ -281,7 +267,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex, smoothSphereCollisions;
         internal override Bounds WorldBounds()
         {
             if (sharedMesh == null) return base.WorldBounds();
@@ -316,11 +301,6 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
-        }
-        public static bool Raycast(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return Raycast(ray, out hit, distance, layerMask);
         }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {

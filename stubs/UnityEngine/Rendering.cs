@@ -36,15 +36,10 @@ namespace UnityEngine
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return Get("_MainTex.offset", Vector2.zero); } set { props["_MainTex.offset"] = value; } }
-        public Vector2 mainTextureScale { get { return Get("_MainTex.scale", Vector2.one); } set { props["_MainTex.scale"] = value; } }
 
         T Get<T>(string key, T fallback) { object v; return props.TryGetValue(key, out v) && v is T ? (T)v : fallback; }
-        public bool HasProperty(string propertyName) { return props.ContainsKey(propertyName); }
         public void SetColor(string propertyName, Color value) { props[propertyName] = value; }
         public Color GetColor(string propertyName) { return Get(propertyName, new Color(0f, 0f, 0f, 0f)); }
-        public void SetFloat(string propertyName, float value) { props[propertyName] = value; }
-        public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
         public void SetTexture(string propertyName, Texture value) { props[propertyName] = value; }
         public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
         public void CopyPropertiesFromMaterial(Material source)
@@ -56,7 +51,7 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        Vector3[] m_Vertices = new Vector3[0], m_Normals = new Vector3[0];
+        Vector3[] m_Vertices = new Vector3[0];
         Vector2[] m_Uv = new Vector2[0];
         Color[] m_Colors = new Color[0];
         int[] m_Triangles = new int[0];
@@ -64,7 +59,6 @@ namespace UnityEngine
 
         // Arrays are copied in and out, as the engine does; setting vertices recomputes the bounds.
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
-        public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = (Vector3[])value.Clone(); } }
         public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = (Vector2[])value.Clone(); } }
         public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = (Color[])value.Clone(); } }
         public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = (int[])value.Clone(); } }
@@ -72,7 +66,7 @@ namespace UnityEngine
 
         public void Clear()
         {
-            m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Uv = new Vector2[0]; m_Colors = new Color[0]; m_Triangles = new int[0];
+            m_Vertices = new Vector3[0]; m_Uv = new Vector2[0]; m_Colors = new Color[0]; m_Triangles = new int[0];
             bounds = new Bounds();
         }
 
@@ -88,7 +82,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh;
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
     public class Renderer : Component
@@ -97,10 +90,8 @@ namespace UnityEngine
         Material[] mats = new Material[0];
         // Renderers holding their own material copies (kept outside the fields, so a copied renderer makes its own again).
         static readonly ConditionalWeakTable<Renderer, object> instanced = new ConditionalWeakTable<Renderer, object>();
-        public bool castShadows = true, receiveShadows = true;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.active; } }
 
         // The arrays are never changed in place, so a copied renderer never shares edits with its original.
         public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { SetFirst(value); } }
@@ -126,46 +117,28 @@ namespace UnityEngine
             mats = n;
             instanced.AddOrUpdate(this, null);
         }
-
-        public Bounds bounds
-        {
-            get
-            {
-                MeshFilter f = GetComponent<MeshFilter>();
-                if (f == null || f.mesh == null) return new Bounds(transform.position, Vector3.zero);
-                return Collider.BoxBounds(transform, f.mesh.bounds.center, f.mesh.bounds.size);
-            }
-        }
     }
 
     public class MeshRenderer : Renderer { }
 
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None }
 
     public class Light : Behaviour
     {
-        public Color color = Color.white;
-        public float intensity = 1f, range = 10f, spotAngle = 30f;
+        public float intensity = 1f;
         public LightShadows shadows;
     }
 
-    public class Projector : Behaviour
-    {
-        public Material material;
-        public float fieldOfView = 60f, nearClipPlane = 0.1f, farClipPlane = 100f;
-    }
+    public class Projector : Behaviour { }
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 100f;
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, orthographicSize = 100f;
         public bool orthographic;
-        public int cullingMask = -1;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0.02f);
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
         public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
-        public float pixelWidth { get { return pixelRect.width; } }
-        public float pixelHeight { get { return pixelRect.height; } }
         public float aspect { get { Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; } }
 
         // The first enabled camera on an active object tagged "MainCamera".

@@ -37,10 +37,8 @@ namespace UnityEngine
 
 		internal void Wait() { fetching.Wait(TimeSpan.FromSeconds(10)); }
 
-		public string url { get { return address; } }
 		public bool isDone { get { return finished; } }
 		public string error { get { return finished ? failure : null; } }
-		public byte[] bytes { get { return finished ? data : new byte[0]; } }
 		public string text { get { return finished ? System.Text.Encoding.UTF8.GetString(data) : ""; } }
 	}
 }

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public struct JointSpring
     {
-        public float spring, damper, targetPosition;
+        public float spring, damper;
     }
 
     public struct WheelFrictionCurve
@@ -13,21 +13,17 @@ namespace UnityEngine
 
     public struct WheelHit
     {
-        public Vector3 point, normal, forwardDir, sidewaysDir;
-        public float force, forwardSlip, sidewaysSlip;
-        public Collider collider;
+        public Vector3 point, normal;
     }
 
     public class WheelCollider : Collider
     {
         public Vector3 center;
-        public float radius = 0.5f, suspensionDistance = 0.1f, mass = 1f;
+        public float radius = 0.5f, suspensionDistance = 0.1f;
         public JointSpring suspensionSpring = new JointSpring { spring = 1f };
         public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
         public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
         public float motorTorque, brakeTorque, steerAngle;
-        public bool isGrounded { get { return false; } }
-        public float rpm { get { return 0f; } }
 
         internal override Bounds WorldBounds() { return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius)); }
 
