@@ -30,7 +30,7 @@ public class SyberioCarInputHuman : MonoBehaviour
         ControlledCar = GetComponent<SyberioCar>();
     }
 
-    public virtual void Update()
+    void Update()
     {
         if (null == ControlledCar || SyberioGameSession.Instance.IsPaused
             || (SyberioRace.InstanceExists && !SyberioRace.Instance.RaceStarted))

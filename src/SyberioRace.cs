@@ -42,7 +42,6 @@ public class SyberioRace : SyberioExplicitSingletonComponent<SyberioRace>
 
     public virtual void Start()
     {
-        Instance = this;
         hud = FindObjectOfType(typeof(HUD)) as HUD;
 
         Cars = FindObjectsOfType(typeof(SyberioCar)) as SyberioCar[];
