@@ -17,13 +17,12 @@ public sealed class Options
 	public string Resources = ".";
 	public bool Ai, Profile, Demo, FlyCam, Train, Console;
 	public int Trace;
-	public float FrameTime = 1f / 30f;
 	public List<string> Script = new List<string>();
 	public HashSet<int> Screens = new HashSet<int>();
 
 	public const string Usage = @"usage: dotnet run --project example -- [options]
   --scene NAME      first scene (Splash, iOS_Menu_08, Loading, Loading_Mobile, Track01_Mobile_02, Track02_Mobile_02)
-  --frames N        frames to run (default 300, 1/30 s each; --dt S changes the frame time)
+  --frames N        frames to run (default 300, 1/30 s each)
   --at ""F CMD""      input at frame F (repeatable); --script FILE reads such lines (# comments)
   --screen F,F..    print what the screen holds after those frames
   --trace N         print the race (cars, positions, laps) every N frames
@@ -35,12 +34,10 @@ public sealed class Options
   --console         the scoreboard's debug console (SyberioSQLScoreboard.showDebugConsole)
   --port P          score server on 127.0.0.1:P (default 8765); --user NAME (default player)
   --resources DIR   folder of text resources, e.g. SyberioCarTrainer.best.xml (default .)
-commands (CMD): key K | keydown K | keyup K (KeyCode names: Return, Escape, UpArrow, C ...)
-  axis NAME V | button NAME | buttondown NAME | buttonup NAME
-  mouse OBJECT (press on a named object) | hover [OBJECT] | mousepos X Y | click X Y (GUI point, top-left origin)
+commands (CMD): key K (KeyCode names: Return, Escape, UpArrow, C ...) | axis NAME V | button NAME
+  mouse OBJECT (press on a named object) | hover [OBJECT] | click X Y (GUI point, top-left origin)
   touch X Y [N] | touch OBJECT [N] | drag X Y DX DY [N] (touch moving DX,DY a frame) | pad X Y [N] (second
-  touch surface) | tilt X Y Z | ai (player's car drives itself from now) | screen (print it after this frame)
-  flip (turns the player's car onto its roof, as a crash would: roof on the ground)
+  touch surface) | tilt X Y Z | flip (turns the player's car onto its roof, as a crash would: roof on the ground)
   touch points are screen pixels, bottom-left origin; held N frames (default 1), then ended";
 
 	public static Options Parse(string[] args)
@@ -55,7 +52,6 @@ commands (CMD): key K | keydown K | keyup K (KeyCode names: Return, Escape, UpAr
 				case "--help": throw new ArgumentException("");
 				case "--scene": o.Scene = next(); break;
 				case "--frames": o.Frames = int.Parse(next()); break;
-				case "--dt": o.FrameTime = Program.F(next()); break;
 				case "--at": o.Script.Add(next()); break;
 				case "--script": o.Script.AddRange(File.ReadAllLines(next())); break;
 				case "--screen": foreach (string s in next().Split(',')) o.Screens.Add(int.Parse(s)); break;
@@ -91,7 +87,6 @@ public static class Program
 
 	public static void Run(Options o, TextWriter w)
 	{
-		EngineHost.FrameDeltaTime = o.FrameTime;
 		EngineHost.ResourcesFolder = o.Resources;
 		Action<string> log = line => w.WriteLine("[" + EngineHost.FrameCount + "] " + line);
 		Action<string> loaded = name => w.WriteLine("[" + EngineHost.FrameCount + "] == scene " + name + " (level " + Application.loadedLevel + ")");
@@ -116,9 +111,9 @@ public static class Program
 					EngineHost.Step();
 			}
 			else EngineHost.Step();
-			if (o.Ai || input.Ai) DriveSelf();
+			if (o.Ai) DriveSelf();
 			int f = EngineHost.FrameCount;
-			if (o.Screens.Contains(f) || input.ScreenAt(f - 1)) w.Write(Screen(f));
+			if (o.Screens.Contains(f)) w.Write(Screen(f));
 			else if (o.Trace > 0 && f % o.Trace == 0) w.Write(Race());
 		}
 	}
@@ -199,8 +194,6 @@ public sealed class InputScript
 	readonly List<KeyValuePair<int, string[]>> lines = new List<KeyValuePair<int, string[]>>();
 	readonly List<KeyValuePair<int, Action>> later = new List<KeyValuePair<int, Action>>();
 	readonly List<Hold> holds = new List<Hold>();
-	readonly HashSet<int> screens = new HashSet<int>();
-	public bool Ai;
 
 	public InputScript(IEnumerable<string> script)
 	{
@@ -212,8 +205,6 @@ public sealed class InputScript
 			lines.Add(new KeyValuePair<int, string[]>(int.Parse(words[0]), words.Skip(1).ToArray()));
 		}
 	}
-
-	public bool ScreenAt(int frame) { return screens.Contains(frame); }
 
 	public void Apply(int frame)
 	{
@@ -241,19 +232,14 @@ public sealed class InputScript
 		switch (c[0])
 		{
 			case "key": Input.SetKey(Key(arg), true); At(frame + 1, () => Input.SetKey(Key(arg), false)); break;
-			case "keydown": Input.SetKey(Key(arg), true); break;
-			case "keyup": Input.SetKey(Key(arg), false); break;
 			case "axis": Input.SetAxis(arg, Program.F(c[2])); break;
 			case "button": Input.SetButton(arg, true); At(frame + 1, () => Input.SetButton(arg, false)); break;
-			case "buttondown": Input.SetButton(arg, true); break;
-			case "buttonup": Input.SetButton(arg, false); break;
 			case "mouse":
 				EngineHost.MouseTarget = Find(arg);
 				Input.SetMouseButton(0, true);
 				At(frame + 1, () => Input.SetMouseButton(0, false));
 				break;
 			case "hover": EngineHost.MouseTarget = arg == null ? null : Find(arg); break;
-			case "mousepos": Input.SetMousePosition(new Vector3(Program.F(arg), UnityEngine.Screen.height - Program.F(c[2]), 0)); break;
 			case "click": GUI.Click(new Vector2(Program.F(arg), Program.F(c[2]))); break;
 			case "touch":
 			case "pad":
@@ -269,13 +255,11 @@ public sealed class InputScript
 				if (c[0] == "pad") AndroidInput.secondaryTouchEnabled = true;
 				break;
 			case "tilt": Input.SetAcceleration(new Vector3(Program.F(arg), Program.F(c[2]), Program.F(c[3]))); break;
-			case "ai": Ai = true; break;
 			case "flip":
 				Transform car = SyberioRace.Instance.PlayerCar.transform;
 				car.rotation = Quaternion.AngleAxis(180, car.forward) * car.rotation;
 				car.position += Vector3.up * 1.15f;
 				break;
-			case "screen": screens.Add(frame); break;
 			default: throw new ArgumentException("unknown input command " + c[0]);
 		}
 	}

@@ -90,6 +90,12 @@ public static partial class Scenes
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
+	/// <summary>The power-up pictures of the help pages (menu and pause menu).</summary>
+	static void PowerUpIcons(Component c)
+	{
+		foreach (string p in new[] { "boost", "homing", "shield", "shockwave" }) SetField(c, p + "Icon", Tex(p + " icon"));
+	}
+
 	static GameObject MainCamera(float x = 0, float y = 0, float z = -10)
 	{
 		GameObject cam = Obj("Main Camera", null, x, y, z);
@@ -279,10 +285,7 @@ public static partial class Scenes
 		options.enabled = false;
 		SyberioMenu2D m2d = Add<SyberioMenu2D>(handler2D);
 		m2d.ProfileTexture = Tex("profile");
-		m2d.boostIcon = Tex("boost icon");
-		m2d.homingIcon = Tex("homing icon");
-		m2d.shieldIcon = Tex("shield icon");
-		m2d.shockwaveIcon = Tex("shockwave icon");
+		PowerUpIcons(m2d);
 		m2d.optionsMenu = options;
 		m2d.leaderboard = Add<SyberioMenuLeaderboard>(handler2D);
 		m2d.achievementBoard = Add<SyberioMenuAchievements>(handler2D);

@@ -211,11 +211,7 @@ public static partial class Scenes
 		sparks.AddComponent<ParticleRenderer>().sharedMaterial = Mat("sparks");
 		sparks.AddComponent<ParticleAnimator>();
 
-		PauseMenu pause = Add<PauseMenu>(Prefab("Prefabs/GUI/PauseMenu", false));
-		pause.boostIcon = Tex("boost icon");
-		pause.homingIcon = Tex("homing icon");
-		pause.shieldIcon = Tex("shield icon");
-		pause.shockwaveIcon = Tex("shockwave icon");
+		PowerUpIcons(Add<PauseMenu>(Prefab("Prefabs/GUI/PauseMenu", false)));
 	}
 
 	static void Car(string path, string[] skins)

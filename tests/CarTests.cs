@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static Engine;
 
 // The player's car on the first track: input -> SyberioCarController -> wheels and drivetrain.
 [Collection("engine")]
@@ -8,15 +9,9 @@ public class CarTests
 	SyberioCar car;
 
 	// Loads the track, starts the race at once and keeps only the player's car.
-	void Race()
+	void Drive()
 	{
-		EngineHost.Reset();
-		Scenes.Register(new Options());
-		EngineHost.LoadFirstScene("Track01_Mobile_02");
-		EngineHost.Step(1);
-		SyberioRace.Instance.TimeToStart = 0;
-		EngineHost.Step(2);
-		car = SyberioRace.Instance.PlayerCar;
+		car = Race().PlayerCar;
 		foreach (SyberioCar other in SyberioRace.Instance.Cars)
 			if (other != car) other.gameObject.active = false;
 	}
@@ -26,7 +21,7 @@ public class CarTests
 	[Fact]
 	public void ThrottleAndSteeringKeysDriveAndTurnThePlayersCar()
 	{
-		Race();
+		Drive();
 		Vector3 start = car.transform.position;
 		Input.SetAxis("Throttle_Android", 1);
 		EngineHost.Step(45);
@@ -41,7 +36,7 @@ public class CarTests
 	[Fact]
 	public void OnAPhoneTiltSteersAndATouchBrakes()
 	{
-		Race();
+		Drive();
 		Input.SetAcceleration(new Vector3(0, -0.4f, -0.9f));   // tilted right; no touch keeps the throttle on
 		EngineHost.Step(60);
 		Assert.True(ForwardSpeed > 5);
@@ -56,13 +51,11 @@ public class CarTests
 	[Fact]
 	public void PhoneControllerPadSteersAndDrives()
 	{
-		Race();
+		Drive();
 		AndroidInput.secondaryTouchEnabled = true;
 		AndroidInput.SetSecondaryTouches(new Touch { position = new Vector2(10, 180) },   // far left of the steering pad
 			new Touch { position = new Vector2(900, 0) });                                 // bottom of the throttle pad
 		EngineHost.Step(45);
-		AndroidInput.secondaryTouchEnabled = false;   // the engine keeps this across resets
-		AndroidInput.SetSecondaryTouches();
 		Assert.True(car.HumanInput.PhoneControllerEnabled);   // what the HUD's flip prompt reads
 		Assert.True(ForwardSpeed > 3);
 		Assert.True(car.transform.forward.x < -0.1f);   // turned left
@@ -71,7 +64,7 @@ public class CarTests
 	[Fact]
 	public void ResetButtonPutsAFlippedCarBackOnThePathWithAFlash()
 	{
-		Race();
+		Drive();
 		car.transform.position += new Vector3(15, 0, 0);
 		car.transform.rotation = Quaternion.AngleAxis(180, Vector3.forward);
 		EngineHost.Step(2);
@@ -87,7 +80,7 @@ public class CarTests
 	[Fact]
 	public void ACrashPlaysTheCrashSound()
 	{
-		Race();
+		Drive();
 		EngineHost.Step(1);
 		Assert.False(car.GetComponent<AudioSource>().isPlaying);
 		SyberioCar other = SyberioRace.Instance.Cars[0] != car ? SyberioRace.Instance.Cars[0] : SyberioRace.Instance.Cars[1];
@@ -99,7 +92,7 @@ public class CarTests
 
 	float TurnWithGrip(float gripScale)
 	{
-		Race();
+		Drive();
 		car.rigidbody.velocity = car.transform.forward * 20;
 		foreach (SyberioWheel wheel in car.Controls.wheels) wheel.GripScale = gripScale;
 		Input.SetAxis("Steering", 1);
@@ -118,7 +111,7 @@ public class CarTests
 	[Fact]
 	public void ThrottleBackReversesOnceStoppedAndForwardBrakesFirst()
 	{
-		Race();
+		Drive();
 		Input.SetAxis("Throttle_Android", -1);
 		EngineHost.Step(30);
 		Assert.Equal(0, car.Controls.Drivetrain.gear);
@@ -135,7 +128,7 @@ public class CarTests
 	[Fact]
 	public void OnlyASlidingWheelLaysSkidMarksAndParticles()
 	{
-		Race();
+		Drive();
 		SyberioSkidmarks marks = (SyberioSkidmarks)Object.FindObjectOfType(typeof(SyberioSkidmarks));
 		Mesh mesh = marks.GetComponent<MeshFilter>().mesh;
 		Input.SetAxis("Throttle_Android", 0.3f);

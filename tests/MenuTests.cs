@@ -2,18 +2,14 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Engine;
 
 [Collection("engine")]
 public class MenuTests
 {
-	static bool Drawn(string kind, string text)
+	static string[] Texts(string kind)
 	{
-		return GUI.Drawn.Any(d => d.kind == kind && d.text == text);
-	}
-
-	static string[] Labels()
-	{
-		return GUI.Drawn.Where(d => d.kind == "Label").Select(d => d.text).ToArray();
+		return GUI.Drawn.Where(d => d.kind == kind).Select(d => d.text).ToArray();
 	}
 
 	[Fact]
@@ -28,16 +24,16 @@ public class MenuTests
 			SyberioMenuLeaderboard menu = new GameObject("leaderboard").AddComponent<SyberioMenuLeaderboard>();
 			EngineHost.Step();
 			menu.enable();
-			Assert.True(ScoreScene.Until(() => Labels().Contains("ann")));
-			Assert.Equal(new[] { "1)", "bob", "01:15:25", "2)", "ann", "01:20:50" }, Labels());
-			Assert.True(Drawn("Button", "10 BEST TIMES - CITY"));
+			Assert.True(Until(() => Texts("Label").Contains("ann")));
+			Assert.Equal(new[] { "1)", "bob", "01:15:25", "2)", "ann", "01:20:50" }, Texts("Label"));
+			Assert.True(Drew("10 BEST TIMES - CITY", "Button"));
 
 			EngineHost.Step(16); // past the half-second guard between board changes
 			Input.SetKey(KeyCode.RightArrow, true);
 			EngineHost.Step();
 			Input.SetKey(KeyCode.RightArrow, false);
-			Assert.True(Drawn("Button", "10 TOP RACERS"));
-			Assert.Empty(Labels());
+			Assert.True(Drew("10 TOP RACERS", "Button"));
+			Assert.Empty(Texts("Label"));
 		}
 	}
 
@@ -53,11 +49,11 @@ public class MenuTests
 			menu.grayIcons = new List<Texture> { new Texture2D(1, 1) { name = "gray" } };
 			EngineHost.Step();
 			menu.enable();
-			Assert.True(ScoreScene.Until(() => Labels().Contains("Race Platinum Trophy") && Drawn("DrawTexture", "colour")));
+			Assert.True(Until(() => Texts("Label").Contains("Race Platinum Trophy") && Drew("colour", "DrawTexture")));
 			string[] names = { "Race Complete", "Race 1st Place", "Race Gold Trophy (Track 1)", "Race Gold Trophy (Track 2)", "Flawless", "Passive", "Aggressive", "Race Platinum Trophy" };
-			Assert.Equal(names, Labels().Where((t, i) => i % 2 == 0));
-			Assert.Contains("beat the gold time on track 1", Labels());
-			string[] icons = GUI.Drawn.Where(d => d.kind == "DrawTexture").Select(d => d.text).ToArray();
+			Assert.Equal(names, Texts("Label").Where((t, i) => i % 2 == 0));
+			Assert.Contains("beat the gold time on track 1", Texts("Label"));
+			string[] icons = Texts("DrawTexture");
 			Assert.Equal(new[] { "gray", "gray", "colour", "gray", "gray", "gray", "gray", "gray" }, icons);
 		}
 	}
@@ -79,13 +75,13 @@ public class MenuTests
 			SyberioMenu2D.Menu2DInt = 0;
 			EngineHost.Step(2);
 			Press("buttonLeaderboards");
-			Assert.True(Drawn("Box", "LEADERBOARDS"));
+			Assert.True(Drew("LEADERBOARDS", "Box"));
 			Press("btnBack");
-			Assert.False(Drawn("Box", "LEADERBOARDS"));
+			Assert.False(Drew("LEADERBOARDS", "Box"));
 			Press("buttonAchievements");
-			Assert.True(Drawn("Button", "ACHIEVEMENTS"));
+			Assert.True(Drew("ACHIEVEMENTS", "Button"));
 			Press("btnBack");
-			Assert.False(Drawn("Button", "ACHIEVEMENTS"));
+			Assert.False(Drew("ACHIEVEMENTS", "Button"));
 		}
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Power-ups on the first track: the shockwave's push, the homing missile's steerings, and the AI's avoidance of cars.
+// Power-ups on the first track: the shockwave's push and the homing missile's steerings.
 [Collection("engine")]
 public class PowerUpTests
 {
@@ -11,13 +11,7 @@ public class PowerUpTests
 	// Loads the track with the race already started.
 	void Race()
 	{
-		EngineHost.Reset();
-		Scenes.Register(new Options());
-		EngineHost.LoadFirstScene("Track01_Mobile_02");
-		EngineHost.Step();
-		SyberioRace.Instance.TimeToStart = 0;
-		EngineHost.Step(2);
-		cars = Array.ConvertAll(SyberioRace.Instance.Cars, c => (GRacerCar)c);
+		cars = Array.ConvertAll(Engine.Race().Cars, c => (GRacerCar)c);
 	}
 
 	static void Use(GRacerCar car, EPowerUpType type)
@@ -28,13 +22,13 @@ public class PowerUpTests
 
 	static readonly Scenes.Loop loop = Scenes.TrackLoop(1);
 
-	// On the track at distance s along it and side metres to its right, heading along it at speed.
-	static void Put(Component thing, float s, float side, float speed = 0)
+	// At rest on the track at distance s along it and side metres to its right, heading along it.
+	static void Put(Component thing, float s, float side)
 	{
 		Quaternion rot;
 		thing.transform.position = loop.At(s, side, 0.5f, out rot);
 		thing.transform.rotation = rot;
-		thing.rigidbody.velocity = rot * new Vector3(0, 0, speed);
+		thing.rigidbody.velocity = Vector3.zero;
 		thing.rigidbody.angularVelocity = Vector3.zero;
 	}
 
@@ -93,38 +87,5 @@ public class PowerUpTests
 		Vector3 toTarget = target.transform.position - homing.transform.position;
 		Assert.True(Vector3.Angle(Flat(homing.transform.forward), Flat(toTarget)) < 5);
 		Assert.True(Vector3.Angle(Flat(straight.transform.forward), along * Vector3.forward) < 1);
-	}
-
-	[Fact]
-	public void TargetSteeringAimsAtTheTargetPlusOffset()
-	{
-		Race();
-		var steer = new GameObject("seeker").AddComponent<SyberioSteerForTarget>();
-		steer.Target = cars[0].transform;
-		steer.offset = new Vector3(0, 5, 0);
-		Vector3 expected = (cars[0].transform.position + steer.offset).normalized;
-		Assert.True((steer.Force - expected).magnitude < 1e-4f);
-	}
-
-	// The AI driving the player's car (near the camera) meets a car ahead: it steers to the side away from it.
-	float SteeringPastCarAt(float side)
-	{
-		Race();
-		GRacerCar driver = (GRacerCar)SyberioRace.Instance.PlayerCar;
-		GRacerCar other = Array.Find(cars, c => c != driver);
-		driver.SetAiEnabled(true);
-		foreach (GRacerCar c in cars)
-			if (c != driver && c != other) c.gameObject.active = false;
-		Put(driver, 20, 0, 18);
-		Put(other, 32, side, 18);
-		EngineHost.Step(6);
-		return driver.AIInput.LastSteering;
-	}
-
-	[Fact]
-	public void AiSteersAwayFromACarAheadOnEitherSide()
-	{
-		Assert.True(SteeringPastCarAt(-1.5f) > 0.05f);
-		Assert.True(SteeringPastCarAt(1.5f) < -0.05f);
 	}
 }

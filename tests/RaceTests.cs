@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Engine;
 
 // The race on the first track: setup, countdown, checkpoints and laps, positions, the AI's racing line,
 // the chase camera and the results.
@@ -12,12 +13,7 @@ public class RaceTests
 
 	void Track(float timeToStart = 100)
 	{
-		EngineHost.Reset();
-		Scenes.Register(new Options());
-		EngineHost.LoadFirstScene("Track01_Mobile_02");
-		EngineHost.Step(2);
-		race = SyberioRace.Instance;
-		race.TimeToStart = timeToStart;
+		race = Race(timeToStart);
 		cps = ((SyberioCheckPoint[])Object.FindObjectsOfType(typeof(SyberioCheckPoint))).OrderBy(c => c.CheckPointValue).ToArray();
 	}
 
@@ -37,16 +33,12 @@ public class RaceTests
 		EngineHost.Step();
 	}
 
-	static bool Drawn(string text) { return GUI.Drawn.Any(r => r.text == text); }
-
 	[Fact]
 	public void RaceSpawnsTheChosenCarAndSkinAndGivesEachCarItsInput()
 	{
-		EngineHost.Reset();
-		Scenes.Register(new Options());
+		Load("Track01_Mobile_02");
 		GRacerGamePlaySession.Instance.PlayerCarPrefab = GRacerRace.ECarPrefabs.GT40;
 		GRacerGamePlaySession.Instance.CarSkin = 5;
-		EngineHost.LoadFirstScene("Track01_Mobile_02");
 		EngineHost.Step(2);
 		race = SyberioRace.Instance;
 		SyberioCar player = race.PlayerCar;
@@ -62,12 +54,12 @@ public class RaceTests
 	{
 		Track(3);
 		SyberioCar car = race.PlayerCar;
-		Assert.True(Drawn("3") && !race.RaceStarted);
-		EngineHost.Step(31);
-		Assert.True(Drawn("2") && !race.RaceStarted);
+		Assert.True(Drew("3") && !race.RaceStarted);
+		EngineHost.Step(29);
+		Assert.True(Drew("2") && !race.RaceStarted);
 		EngineHost.Step(60);
 		Assert.True(race.RaceStarted);
-		Assert.True(Drawn("GO"));
+		Assert.True(Drew("GO"));
 		EngineHost.Step();
 		Assert.All(race.Cars, c => Assert.InRange(c.CurrentRaceTime, 0f, 0.1f));   // every car's clock starts with the race
 		Cross(car, 8);   // the grid stands behind the line: crossing it first counts no lap
@@ -163,12 +155,12 @@ public class RaceTests
 		Track(0);
 		race.NumLaps = 1;
 		Cross(race.PlayerCar, 8, 1, 2, 3, 4, 5, 6, 7, 8);
-		Assert.True(Drawn("FINISH"));
+		Assert.True(Drew("FINISH"));
 		EngineHost.Step(95);
-		Assert.True(Drawn("1st") && Drawn("race time:"));
-		Assert.True(Drawn(HUD.ToTime(GRacerGamePlaySession.getGoldTime(GRacerRace.ETracks.Track01))));
+		Assert.True(Drew("1st") && Drew("race time:"));
+		Assert.True(Drew(HUD.ToTime(GRacerGamePlaySession.getGoldTime(GRacerRace.ETracks.Track01))));
 		EngineHost.Step(60);
-		GUI.Click(GUI.Drawn.First(r => r.text == "next race").rect.center);
+		Click("next race");
 		EngineHost.Step(2);
 		Assert.Equal(GRacerRace.ETracks.Track02, GRacerGamePlaySession.Instance.Track);
 		Assert.Equal("Track02_Mobile_02", Application.loadedLevelName);   // through the loading scene

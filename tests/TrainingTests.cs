@@ -26,10 +26,8 @@ public class TrainingTests : IDisposable
 
 	void Race(bool train)
 	{
-		EngineHost.Reset();
-		EngineHost.ResourcesFolder = folder;
-		Scenes.Register(new Options { Train = train });
-		EngineHost.LoadFirstScene("Track01_Mobile_02");
+		Engine.Load("Track01_Mobile_02", new Options { Train = train });
+		EngineHost.ResourcesFolder = folder;   // read in the race's Start
 		EngineHost.Step();
 		SyberioRace.Instance.TimeToStart = 0;
 	}
