@@ -115,8 +115,8 @@ public static partial class Scenes
 
 		// Pickups in three rows across the track.
 		GameObject pickups = Obj(track == 1 ? "Track01_Powerups" : "Track02_Powerups");
-		float[] rows = { loop.Finish + 30, loop.Straight + Mathf.PI * loop.Radius / 2, loop.Straight * 1.5f + Mathf.PI * loop.Radius };
-		EPowerUpType[] centre = { EPowerUpType.Homing, EPowerUpType.Shockwave, EPowerUpType.Shield };
+		float[] rows = { loop.Finish + 30, loop.Straight * 1.2f + Mathf.PI * loop.Radius, loop.Straight * 1.5f + Mathf.PI * loop.Radius };
+		EPowerUpType[] centre = { EPowerUpType.Homing, EPowerUpType.Shield, EPowerUpType.Shockwave };
 		for (int r = 0; r < rows.Length; r++)
 			for (int c = -1; c <= 1; c++)
 			{
