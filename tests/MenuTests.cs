@@ -84,4 +84,118 @@ public class MenuTests
 			Assert.False(Drew("ACHIEVEMENTS", "Button"));
 		}
 	}
+
+	static void Menu()
+	{
+		Load("iOS_Menu_08");
+		SyberioMenu2D.Menu2DInt = 0;   // static, left over from earlier tests
+		EngineHost.Step(2);
+	}
+
+	static void Key(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		EngineHost.Step();
+		Input.SetKey(key, false);
+		EngineHost.Step(2);
+	}
+
+	static AudioSource Music() { return GameObject.Find("Menu").GetComponent<SyberioAudioSource>().AudioSource; }
+
+	static string Text(string name) { return GameObject.Find(name).GetComponent<TextMesh>().text; }
+
+	[Fact]
+	public void MainMenuPlaysMusicAndKeysAndMouseMoveTheHighlightAndPressButtons()
+	{
+		Menu();
+		SyberioMainMenuKeyController keys = Object.FindObjectOfType(typeof(SyberioMainMenuKeyController)) as SyberioMainMenuKeyController;
+		Assert.True(Music().isPlaying);
+		Assert.Equal(0.1f * SyberioAudioManager.Instance.MusicVolume, Music().volume, 4);
+		Key(KeyCode.DownArrow);
+		Assert.Equal(1, keys.currentButton);
+		Key(KeyCode.Return);
+		Assert.Equal(1, SyberioMenu2D.Menu2DInt);
+		Press("buttonHelp");
+		Assert.Equal(2, keys.currentButton);
+		Assert.Equal(2, SyberioMenu2D.Menu2DInt);
+		Assert.True(Drew("controls", "Box"));
+	}
+
+	[Fact]
+	public void TrackChoiceShowsEachTrackWithItsGoldTimeAndKeepsTheChosen()
+	{
+		Menu();
+		Key(KeyCode.Return);
+		Assert.True(GameObject.Find("TextTrack1").renderer.enabled && !GameObject.Find("TextTrack2").renderer.enabled);
+		Assert.Equal("02:00:00", Text("goldTime"));
+		Key(KeyCode.RightArrow);
+		Assert.True(GameObject.Find("TextTrack2").renderer.enabled && !GameObject.Find("TextTrack1").renderer.enabled);
+		Assert.Equal("02:15:00", Text("goldTime"));
+		Key(KeyCode.Return);
+		Assert.Equal(GRacerRace.ETracks.Track02, GRacerGamePlaySession.Instance.Track);
+	}
+
+	[Fact]
+	public void CarViewCyclesSkinsShowsRaceOnlyForItsCarAndStartsTheRaceWithCarAndSkin()
+	{
+		Menu();
+		Key(KeyCode.Return);
+		Key(KeyCode.Return);
+		Renderer race = GameObject.Find("btnRace").renderer;
+		Key(KeyCode.DownArrow);
+		Assert.Equal("DARK GRAY", Text("skinName"));
+		Assert.True(race.enabled);
+		Key(KeyCode.RightArrow);
+		Assert.False(race.enabled);
+		Key(KeyCode.LeftArrow);
+		Assert.True(race.enabled);
+		Input.SetKey(KeyCode.Return, true);
+		EngineHost.Step();
+		Input.SetKey(KeyCode.Return, false);
+		Assert.Equal("Loading_Mobile", Application.loadedLevelName);
+		Assert.True(Until(() => SyberioRace.Instance != null && SyberioRace.Instance.PlayerCar != null));
+		Assert.Equal("Track01_Mobile_02", Application.loadedLevelName);
+		SyberioCar player = SyberioRace.Instance.PlayerCar;
+		Assert.StartsWith("AstonMartin_Mobile", player.name);
+		Assert.Equal("DARK GRAY", player.GetComponent<SyberioSkinHelper>().Renderers[0].sharedMaterial.name);
+	}
+
+	[Fact]
+	public void OptionsChangeTheMusicVolumeBackRestoresConfirmKeepsAndLowQualityHidesHighGraphics()
+	{
+		Menu();
+		Assert.False(GameObject.Find("MenuBackdropHigh").renderer.enabled);
+		float before = Music().volume;
+		Press("buttonOptions");
+		Key(KeyCode.LeftArrow);
+		Assert.Equal(before - 0.01f, Music().volume, 4);
+		Key(KeyCode.Escape);
+		Assert.Equal(before, Music().volume, 4);
+		Press("buttonOptions");
+		Key(KeyCode.LeftArrow);
+		Key(KeyCode.Return);
+		Assert.Equal(0, SyberioMenu2D.Menu2DInt);
+		Assert.Equal(before - 0.01f, Music().volume, 4);
+	}
+
+	[Fact]
+	public void HelpShowsTheControlsThenThePowerUps()
+	{
+		Menu();
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.Return);
+		Assert.True(Drew("accelerate") && !Drew("boost - a short burst of speed"));
+		Key(KeyCode.DownArrow);
+		Assert.True(Drew("boost - a short burst of speed") && !Drew("accelerate"));
+	}
+
+	[Fact]
+	public void AboutDrawsTheCredits()
+	{
+		Menu();
+		Press("buttonAbout");
+		Assert.True(Drew("CREDITS"));
+		Assert.True(Drew("Avery Stone") && Drew("QA Lead:"));
+	}
 }

@@ -88,4 +88,19 @@ public class PowerUpTests
 		Assert.True(Vector3.Angle(Flat(homing.transform.forward), Flat(toTarget)) < 5);
 		Assert.True(Vector3.Angle(Flat(straight.transform.forward), along * Vector3.forward) < 1);
 	}
+
+	[Fact]
+	public void DrivingThroughTwoPickupsFillsBothSlots()
+	{
+		Race();
+		GRacerCar car = (GRacerCar)SyberioRace.Instance.PlayerCar;
+		foreach (string name in new[] { "PowerUp_Homing", "PowerUp_Shield" })
+		{
+			GameObject pickup = GameObject.Find(name);
+			car.transform.position = pickup.transform.position;
+			EngineHost.Step();
+			Assert.False(pickup.renderer.enabled);
+		}
+		Assert.Equal(new[] { EPowerUpType.Homing, EPowerUpType.Shield }, car.powerUps);
+	}
 }
