@@ -180,7 +180,7 @@ public static class Program
 				car.rigidbody.velocity.magnitude * 3.6f, car.transform.position.x, car.transform.position.z,
 				ai && ai.enabled ? "AI (accel angle " + ai.MaxAngleAccelThresholdDeg.ToString("0.##", CultureInfo.InvariantCulture) + ")" : "human", skin ? " skin " + skin.currentSkinIndex : "", lod ? " lod " + lod.CurrentLODIndex : "",
 				g ? " slots " + g.PowerUp1 + "/" + g.PowerUp2 + (g.IsShielded ? " SHIELD" : "") + (g.IsBoosting ? " BOOST" : "") + (g.TargetingMissileCount > 0 ? " LOCKED" : "") + (g.powerupForceLastHitTimer > 0 ? " HIT" : "") : "",
-				(car.HasFinished ? " finished " + HUD.ToTime(car.BestRaceTime) : car.IsWrongWay ? " WRONG WAY" : "") + (car.transform.up.y < 0 ? " ON ROOF" : ""), car.transform.position.y));
+				(car.HasFinished ? " finished " + HUD.ToTime(car.BestRaceTime) : car.IsWrongWay ? " WRONG WAY" : "") + (car.transform.up.y < 0 ? " ON ROOF" : "") + (car.rigidbody.isKinematic ? " ON RAILS" : "") + (ai && ai.enabled && ai.IsStuck ? " STUCK" : ""), car.transform.position.y));
 		}
 		return sb.ToString();
 	}

@@ -286,7 +286,8 @@ public static partial class Scenes
 		Add<SyberioSteerToFollowPath>(car);
 		Add<SyberioSteerWorldAvoidance>(car).LayersToCollide = 1 << WallLayer;
 		Add<Radar>(car).LayersChecked = 1 << CarLayer;
-		Add<GRacerCarInputAI>(car);
+		// Cars 100 m past this distance from the camera ride the racing line (on rails).
+		Add<GRacerCarInputAI>(car).ClampToPathCamDistSquared = 100 * 100;
 		Add<SyberioCarDebugInfo>(car);
 		Add<SyberioWing>(Shape("Wing", t, new Vector3(0, 1.3f, -2), new Vector3(1.6f, 0.1f, 0.4f))).liftCoefficient = -0.02f;
 		foreach (Transform part in car.GetComponentsInChildren<Transform>(true)) part.gameObject.layer = CarLayer;
