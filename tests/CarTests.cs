@@ -142,4 +142,24 @@ public class CarTests
 		Assert.True(mesh.vertices.Length > 0);
 		Assert.True(marks.DefaultContactParticleSystem.particleEmitter.particleCount > 0);
 	}
+
+	[Fact]
+	public void SimpleWheelsPassSteeringAndTorqueToTheirWheelColliders()
+	{
+		EngineHost.Reset();
+		Scenes.Register(new Options());
+		((GameObject)Resources.Load("Prefabs/Cars/AstonMartin_Mobile")).GetComponent<SyberioCarController>().UseSimpleWheels = true;
+		EngineHost.LoadFirstScene("Track01_Mobile_02");
+		EngineHost.Step();
+		SyberioRace.Instance.TimeToStart = 0;
+		Input.SetAxis("Throttle_Android", 1);
+		Input.SetAxis("Steering", 1);
+		EngineHost.Step(5);
+		SyberioWheel[] wheels = SyberioRace.Instance.PlayerCar.Controls.wheels;
+		WheelCollider front = wheels[0].GetComponent<SyberioSimpleWheel>().wheelCollider, rear = wheels[3].GetComponent<SyberioSimpleWheel>().wheelCollider;
+		Assert.Equal(28f, front.steerAngle);
+		Assert.Equal(0f, rear.steerAngle);
+		Assert.True(rear.motorTorque > 0);
+		Assert.Equal(0.25f, front.suspensionDistance);
+	}
 }
