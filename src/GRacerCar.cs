@@ -460,8 +460,8 @@ public class GRacerCar : SyberioCar, ISyberioHomingMissileTarget, ISyberioCollec
     #region Gameplay helpers
 
     public bool BetterThanGoldTime(){
-        // True when the finish time is lower than the track's gold time.
-        return GRacerGamePlaySession.getGoldTime(SyberioLazySingletonComponent<GRacerGamePlaySession>.Instance.Track) > TimeRaceComplete;
+        // True when the race time is lower than the track's gold time.
+        return GRacerGamePlaySession.getGoldTime(SyberioLazySingletonComponent<GRacerGamePlaySession>.Instance.Track) > CurrentRaceTime;
     }
 
 
