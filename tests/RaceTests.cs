@@ -152,13 +152,17 @@ public class RaceTests
 	[Fact]
 	public void FinishShowsTheResultsAndGoldTimeThenNextRaceLoadsTheNextTrack()
 	{
-		Track(0);
+		Track(125);
+		EngineHost.FrameDeltaTime = 5;   // a countdown longer than the gold time, which the race time leaves out
+		EngineHost.Step(25);
+		EngineHost.FrameDeltaTime = 1 / 30f;
 		race.NumLaps = 1;
 		Cross(race.PlayerCar, 8, 1, 2, 3, 4, 5, 6, 7, 8);
 		Assert.True(Drew("FINISH"));
 		EngineHost.Step(95);
 		Assert.True(Drew("1st") && Drew("race time:"));
 		Assert.True(Drew(HUD.ToTime(GRacerGamePlaySession.getGoldTime(GRacerRace.ETracks.Track01))));
+		Assert.True(Drew("you beat the gold time"));
 		EngineHost.Step(60);
 		Click("next race");
 		EngineHost.Step(2);
