@@ -278,9 +278,9 @@ public class HUD : MonoBehaviour
 						GUI.DrawTexture(new Rect(440, 300, 399, 197), StartTex, ScaleMode.StretchToFill, true, 0);
 						PlayRaceEventSound(startSound, startVolume);
 						
-						// This is rewritten every frame during the first second after the start,
-						// so it holds the time of the last frame drawn in that window.
-						targetCar.StartRaceTime = Time.timeSinceLevelLoad;
+						// Rewritten every frame during the first second after the start, always
+						// with the moment the race started.
+						targetCar.StartRaceTime = Time.timeSinceLevelLoad - race.RaceTimeElapsed;
 					}
 					else if(targetCar.CurrentLap > 1) { //If we're on lap 2 or greater
 						// The lap banner shows for the first 3 seconds of every lap from lap 2 on.

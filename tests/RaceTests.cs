@@ -62,6 +62,8 @@ public class RaceTests
 		Assert.True(Drew("GO"));
 		EngineHost.Step();
 		Assert.All(race.Cars, c => Assert.InRange(c.CurrentRaceTime, 0f, 0.1f));   // every car's clock starts with the race
+		EngineHost.Step(40);
+		Assert.Equal(race.RaceTimeElapsed, car.CurrentRaceTime, 3);   // the player's too, past the GO banner
 		Cross(car, 8);   // the grid stands behind the line: crossing it first counts no lap
 		Assert.Equal(1, car.CurrentLap);
 		Cross(car, 1, 2, 3, 4, 5, 6, 7, 8);
