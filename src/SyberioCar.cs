@@ -83,7 +83,10 @@ public class SyberioCar : MonoBehaviour
     /// <summary>
     /// AirborneStatus levels: a boost pushes only with at least OffroadFlat wheels down.
     /// </summary>
-    public static class AirborneLevel { public const int OffroadFlat = 2; }
+    public static class AirborneLevel
+    {
+        public const int OffroadFlat = 2;
+    }
 
     /// <summary>
     /// The lap number the car is currently on.

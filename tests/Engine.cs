@@ -35,6 +35,22 @@ static class Engine
 		return output.ToString();
 	}
 
+	// Drives the car through the checkpoints with these values, along each, then lifts it clear of them.
+	public static void Cross(SyberioCar car, params int[] values)
+	{
+		foreach (int v in values)
+		{
+			Transform cp = ((SyberioCheckPoint[])UnityEngine.Object.FindObjectsOfType(typeof(SyberioCheckPoint))).First(c => c.CheckPointValue == v).transform;
+			car.transform.position = cp.position + Vector3.up * 40;
+			EngineHost.Step();
+			car.transform.rotation = cp.rotation;
+			car.transform.position = cp.position;
+			EngineHost.Step();
+		}
+		car.transform.position += Vector3.up * 40;
+		EngineHost.Step();
+	}
+
 	public static bool Drew(string text, string kind = null)
 	{
 		return GUI.Drawn.Any(d => d.text == text && (kind == null || d.kind == kind));
@@ -99,6 +115,13 @@ public class ScoreScene : IDisposable
 			return done(text);
 		});
 		return text;
+	}
+
+	/// <summary>What the server answers the player ann for this query.</summary>
+	public string Ask(string query)
+	{
+		using (var http = new System.Net.Http.HttpClient())
+			return http.GetStringAsync(Board.baseUrl + "?" + query + "&playerName=ann").Result;
 	}
 
 	public void Dispose() { Server.Stop(); }

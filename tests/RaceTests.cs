@@ -17,22 +17,6 @@ public class RaceTests
 		cps = ((SyberioCheckPoint[])Object.FindObjectsOfType(typeof(SyberioCheckPoint))).OrderBy(c => c.CheckPointValue).ToArray();
 	}
 
-	// Drives the car through the checkpoints with these values, along each, then lifts it clear of them.
-	void Cross(SyberioCar car, params int[] values)
-	{
-		foreach (int v in values)
-		{
-			Transform cp = cps[v - 1].transform;
-			car.transform.position = cp.position + Vector3.up * 40;
-			EngineHost.Step();
-			car.transform.rotation = cp.rotation;
-			car.transform.position = cp.position;
-			EngineHost.Step();
-		}
-		car.transform.position += Vector3.up * 40;
-		EngineHost.Step();
-	}
-
 	[Fact]
 	public void RaceSpawnsTheChosenCarAndSkinAndGivesEachCarItsInput()
 	{

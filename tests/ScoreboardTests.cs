@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static Engine;
 
-// The scoreboard against the score server stand-in: its debug console, and an earned achievement.
+// The scoreboard against the score server stand-in: its debug console, and a finished race's results.
 [Collection("engine")]
 public class ScoreboardTests
 {
@@ -27,18 +27,23 @@ public class ScoreboardTests
 	}
 
 	[Fact]
-	public void EarnedAchievementShowsOnTheHudAndReachesTheServer()
+	public void AFinishedRaceShowsAndSendsItsAchievementsTimeAndPowerUpsUsed()
 	{
 		using (ScoreScene s = new ScoreScene("Track01_Mobile_02"))
 		{
-			EngineHost.Step(2); // the scoreboard finds the HUD
-			s.Board.addAchievement("Flawless", new Texture2D(64, 64) { name = "flawless icon" });
 			EngineHost.Step();
-			Assert.True(Drew("achievement"));
-			Assert.True(Drew("Flawless", "Label"));
-			Assert.True(Drew("flawless icon", "DrawTexture"));
-			string earned = s.Read(s.Board.bufferAchievements, s.Board.getAchievements, t => t.Length > 0);
-			Assert.Matches(@"^Flawless \d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", earned);
+			SyberioRace race = SyberioRace.Instance;
+			race.TimeToStart = 0;
+			race.NumLaps = 1;
+			EngineHost.Step(2);
+			Cross(race.PlayerCar, 8, 1, 2, 3, 4, 5, 6, 7, 8);
+			EngineHost.Step(100);   // the results, 3 s after the finish, send the time
+			Assert.True(Drew("you unlocked the following achievements"));
+			Assert.True(Drew("race complete", "DrawTexture"));
+			Assert.True(Until(() => s.Ask("action=getAchievements").Contains("Race Complete")));
+			Assert.Matches(@"^Race Complete \d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", s.Ask("action=getAchievements").Split('\n')[0]);
+			Assert.True(Until(() => s.Ask("action=getLeaderBoard&leaderboardNumber=1").StartsWith("1 ann ")));
+			Assert.Equal("1 ann 0", s.Ask("action=getLeaderBoard&leaderboardNumber=3"));
 		}
 	}
 }

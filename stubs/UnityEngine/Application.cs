@@ -13,13 +13,13 @@ namespace UnityEngine
 		// The load happens at the end of the current frame, as in the engine.
 		public static void LoadLevel(int index)
 		{
-			if (index < 0 || index >= PlayerLoop.sceneNames.Count) Debug.LogError("Level " + index + " couldn't be loaded because it has not been added to the build settings.");
+			if (index < 0 || index >= PlayerLoop.sceneNames.Count) Debug.LogError("No scene " + index + " is registered.");
 			else PlayerLoop.RequestLoad(index);
 		}
 		public static void LoadLevel(string name)
 		{
 			int index = PlayerLoop.SceneIndex(name);
-			if (index < 0) Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+			if (index < 0) Debug.LogError("No scene '" + name + "' is registered.");
 			else PlayerLoop.RequestLoad(index);
 		}
 		public static AsyncOperation LoadLevelAsync(string name)
@@ -120,7 +120,6 @@ namespace UnityEngine
 	{
 		public int width;
 		public int height;
-		public int refreshRate;
 	}
 
 	public static class Screen
@@ -128,7 +127,7 @@ namespace UnityEngine
 		public static int width { get; set; } = 1024;
 		public static int height { get; set; } = 768;
 		public static bool fullScreen { get; set; }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			SetSize(width, height);

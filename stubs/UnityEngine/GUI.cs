@@ -44,7 +44,12 @@ namespace UnityEngine
         static Vector2? click;
 
         /// <summary>Host: a click at a screen point (top-left origin), taken by the first clickable control containing it in the next OnGUI pass.</summary>
-        public static void Click(Vector2 screenPoint) { click = screenPoint; }
+        // The mouse moves to the click (Input's bottom-left origin), so Event.current sees it there too.
+        public static void Click(Vector2 screenPoint)
+        {
+            click = screenPoint;
+            Input.SetMousePosition(new Vector3(screenPoint.x, Screen.height - screenPoint.y, 0f));
+        }
 
         public static Matrix4x4 matrix = Matrix4x4.identity;
         public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;

@@ -106,7 +106,7 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb && !mb.destroyed)
 					received |= Messages.Send(mb, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+				Debug.LogError("No " + methodName + " on " + name + " to receive the message.");
 		}
 
 		// ---- scene lookups (active scene objects only) ----

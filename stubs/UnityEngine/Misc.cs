@@ -28,12 +28,10 @@ namespace UnityEngine
     }
 
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum WrapMode { Default = 0, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     public class AnimationClip : Object
     {
         public float length;
-        public WrapMode wrapMode;
     }
 
     public class AnimationState
@@ -41,7 +39,6 @@ namespace UnityEngine
         internal Animation owner;
         public string name;
         public AnimationClip clip;
-        public WrapMode wrapMode;
         float m_Speed = 1f, baseTime, startedAt;
         internal bool playing;
 
@@ -50,16 +47,9 @@ namespace UnityEngine
         public float length { get { return clip != null ? clip.length : 0f; } }
 
         float Raw { get { return playing ? baseTime + (Time.time - startedAt) * m_Speed : baseTime; } }
-        bool Endless { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever; } }
-
         public float time
         {
-            get
-            {
-                float t = Raw;
-                if (Endless && wrapMode != WrapMode.ClampForever && length > 0f) return Mathf.Repeat(t, length);
-                return Mathf.Clamp(t, 0f, length);
-            }
+            get { return Mathf.Clamp(Raw, 0f, length); }
             set { baseTime = value; startedAt = Time.time; }
         }
         public float speed { get { return m_Speed; } set { baseTime = Raw; startedAt = Time.time; m_Speed = value; } }
@@ -71,7 +61,7 @@ namespace UnityEngine
             {
                 if (!playing) return false;
                 float t = Raw;
-                if (Endless || (t >= 0f && t <= length)) return true;
+                if (t >= 0f && t <= length) return true;
                 Stop();
                 return false;
             }
@@ -84,7 +74,6 @@ namespace UnityEngine
     public class Animation : Behaviour, IEnumerable
     {
         public AnimationClip clip;
-        public WrapMode wrapMode;
         List<AnimationState> states = new List<AnimationState>();
 
         // States belong to this component (a copied component gets its own).
@@ -94,7 +83,7 @@ namespace UnityEngine
             {
                 var own = new List<AnimationState>();
                 foreach (AnimationState s in states)
-                    own.Add(new AnimationState { owner = this, name = s.name, clip = s.clip, wrapMode = s.wrapMode });
+                    own.Add(new AnimationState { owner = this, name = s.name, clip = s.clip });
                 states = own;
             }
             return states;
@@ -102,7 +91,7 @@ namespace UnityEngine
 
         public void AddClip(AnimationClip clip, string newName)
         {
-            States().Add(new AnimationState { owner = this, name = newName, clip = clip, wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
+            States().Add(new AnimationState { owner = this, name = newName, clip = clip });
             if (this.clip == null) this.clip = clip;
         }
 

@@ -39,7 +39,7 @@ namespace UnityEngine
         bool sleeping;
         public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
         public Vector3 centerOfMass;
-        public bool isKinematic, freezeRotation;
+        public bool isKinematic;
 
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; sleeping = false; } }
         public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; sleeping = false; } }
@@ -150,7 +150,6 @@ namespace UnityEngine
             if (isKinematic || sleeping) { accel = deltaV = angAccel = deltaW = Vector3.zero; return; }
             m_Velocity = (m_Velocity + accel * dt + deltaV) * Mathf.Clamp01(1f - drag * dt);
             m_AngularVelocity = (m_AngularVelocity + angAccel * dt + deltaW) * Mathf.Clamp01(1f - angularDrag * dt);
-            if (freezeRotation) m_AngularVelocity = Vector3.zero;
             if (m_AngularVelocity.magnitude > maxAngularVelocity) m_AngularVelocity = m_AngularVelocity.normalized * maxAngularVelocity;
             accel = deltaV = angAccel = deltaW = Vector3.zero;
             transform.position += m_Velocity * dt;
@@ -249,29 +248,6 @@ namespace UnityEngine
             hit.point = ray.origin + ray.direction * t;
             hit.normal = (hit.point - c).normalized;
             return true;
-        }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f, height = 2f;
-        public int direction = 1;
-        internal override Bounds WorldBounds()
-        {
-            float d = 2f * radius, l = Mathf.Max(height, d);
-            return LocalBoxBounds(center, new Vector3(direction == 0 ? l : d, direction == 1 ? l : d, direction == 2 ? l : d));
-        }
-    }
-
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh;
-        internal override Bounds WorldBounds()
-        {
-            if (sharedMesh == null) return base.WorldBounds();
-            Bounds m = sharedMesh.bounds;
-            return LocalBoxBounds(m.center, m.size);
         }
     }
 

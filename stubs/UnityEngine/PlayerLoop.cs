@@ -266,7 +266,7 @@ namespace UnityEngine
 				go.transform.SetParentRaw(null);
 				DestroyTree(go);
 			}
-			else if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+			else if (obj is Transform) Debug.LogError("A Transform goes only with its GameObject.");
 			else if (obj is Component c)
 			{
 				DestroyComponent(c);

@@ -133,8 +133,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, orthographicSize = 100f;
-        public bool orthographic;
+        public float fieldOfView = 60f, nearClipPlane = 0.3f;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0.02f);
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
@@ -158,10 +157,10 @@ namespace UnityEngine
         // Nothing renders here, so the camera "currently rendering" is the main one.
         public static Camera current { get { return main; } }
 
-        // Half extents of the view at distance 1 (perspective) or of the view box (orthographic).
+        // Half extents of the view at distance 1.
         Vector2 HalfView()
         {
-            float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector2(h * aspect, h);
         }
 
@@ -169,8 +168,7 @@ namespace UnityEngine
         {
             Vector3 l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             Vector2 h = HalfView();
-            float d = orthographic ? 1f : l.z;
-            return new Vector3(0.5f + 0.5f * l.x / (d * h.x), 0.5f + 0.5f * l.y / (d * h.y), l.z);
+            return new Vector3(0.5f + 0.5f * l.x / (l.z * h.x), 0.5f + 0.5f * l.y / (l.z * h.y), l.z);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -185,14 +183,14 @@ namespace UnityEngine
             Rect p = pixelRect;
             Vector2 h = HalfView();
             float vx = (position.x - p.x) / p.width * 2f - 1f, vy = (position.y - p.y) / p.height * 2f - 1f;
-            float d = orthographic ? 1f : position.z;
-            return transform.position + transform.rotation * new Vector3(vx * h.x * d, vy * h.y * d, position.z);
+            float d = position.z;
+            return transform.position + transform.rotation * new Vector3(vx * h.x * d, vy * h.y * d, d);
         }
 
         public Ray ScreenPointToRay(Vector3 position)
         {
             Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-            return new Ray(origin, orthographic ? transform.forward : origin - transform.position);
+            return new Ray(origin, origin - transform.position);
         }
     }
 }
