@@ -78,16 +78,19 @@ public class CarTests
 	}
 
 	[Fact]
-	public void ACrashPlaysTheCrashSound()
+	public void ACrashPlaysTheCrashSoundAndShakesTheCamera()
 	{
 		Drive();
 		EngineHost.Step(1);
-		Assert.False(car.GetComponent<AudioSource>().isPlaying);
+		SyberioCarCameraShake shake = (SyberioCarCameraShake)Object.FindObjectOfType(typeof(SyberioCarCameraShake));
+		Assert.False(car.GetComponent<AudioSource>().isPlaying || shake.IsHit);
 		SyberioCar other = SyberioRace.Instance.Cars[0] != car ? SyberioRace.Instance.Cars[0] : SyberioRace.Instance.Cars[1];
 		other.gameObject.active = true;
+		other.rigidbody.velocity = -car.transform.right * 10;
 		other.transform.position = car.transform.position + car.transform.right;
 		EngineHost.Step(1);
 		Assert.True(car.GetComponent<AudioSource>().isPlaying);
+		Assert.True(shake.IsHit);
 	}
 
 	float TurnWithGrip(float gripScale)

@@ -109,6 +109,25 @@ public class RaceTests
 		Assert.True(Roll(car, Vector3.right) < -0.5f);
 	}
 
+	[Fact]
+	public void AICarFarFromTheCameraRidesTheRacingLineUntilItComesBackIntoRange()
+	{
+		Track(0);
+		SyberioCar car = race.Cars.First(c => !c.IsPlayerCar);
+		GRacerCarInputAI ai = car.GetComponent<GRacerCarInputAI>();
+		ai.ClampToPathCamDistSquared = -20000;   // every distance counts as far past the range
+		EngineHost.Step(5);
+		Vector3 before = car.transform.position;
+		EngineHost.Step(15);
+		Assert.True(car.rigidbody.isKinematic);
+		Assert.Equal(70, car.transform.position.x, 1);   // on the racing line, the first straight's middle
+		Assert.True(car.transform.position.z - before.z > 3);
+		ai.ClampToPathCamDistSquared = 60000;
+		EngineHost.Step(2);
+		Assert.False(car.rigidbody.isKinematic);
+		Assert.True(car.rigidbody.velocity.z > 0);
+	}
+
 	// The car rolling slowly across the first straight, heading this way: the AI's steering.
 	static float Roll(SyberioCar car, Vector3 heading)
 	{
