@@ -41,7 +41,7 @@ public class ScoreboardTests
 			Assert.True(Drew("you unlocked the following achievements"));
 			Assert.True(Drew("race complete", "DrawTexture"));
 			Assert.True(Until(() => s.Ask("action=getAchievements").Contains("Race Complete")));
-			Assert.Matches(@"^Race Complete \d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", s.Ask("action=getAchievements").Split('\n')[0]);
+			Assert.Matches(@"(?m)^Race Complete \d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", s.Ask("action=getAchievements"));   // the requests go out together, in any order
 			Assert.True(Until(() => s.Ask("action=getLeaderBoard&leaderboardNumber=1").StartsWith("1 ann ")));
 			Assert.Equal("1 ann 0", s.Ask("action=getLeaderBoard&leaderboardNumber=3"));
 		}
