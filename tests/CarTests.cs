@@ -165,4 +165,24 @@ public class CarTests
 		Assert.True(rear.motorTorque > 0);
 		Assert.Equal(0.25f, front.suspensionDistance);
 	}
+
+	// Moving to the right of its heading while yawing: the traction helper lowers the front grip
+	// only while the wheels steer towards that side.
+	float FrontGripSliding(float steer)
+	{
+		Drive();
+		Input.SetAxis("Steering", steer);
+		EngineHost.Step(1);
+		car.rigidbody.velocity = (car.transform.forward + car.transform.right) * 14;
+		car.rigidbody.angularVelocity = new Vector3(0, 3, 0);
+		EngineHost.Step(1);
+		return car.Controls.wheels[0].tractionGripScale;
+	}
+
+	[Fact]
+	public void TractionHelperLowersFrontGripOnlyWhenSteeringTowardsTheSlide()
+	{
+		Assert.True(FrontGripSliding(1) < 0.95f);
+		Assert.Equal(1f, FrontGripSliding(-1));
+	}
 }
