@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Power-ups on the first track: the shockwave's push and the homing missile's steerings.
+// Power-ups on the first track: pickups, the shockwave and its use by the AI, the homing missile.
 [Collection("engine")]
 public class PowerUpTests
 {
@@ -102,5 +102,22 @@ public class PowerUpTests
 			Assert.False(pickup.renderer.enabled);
 		}
 		Assert.Equal(new[] { EPowerUpType.Homing, EPowerUpType.Shield }, car.powerUps);
+	}
+
+	[Fact]
+	public void AnAICarFiresItsShockwaveOnlyWithACarClose()
+	{
+		Race();
+		GRacerCar ai = Array.Find(cars, c => !c.IsPlayerCar);
+		foreach (GRacerCar other in cars)
+			if (other != ai) Put(other, loop.Finish + 60, 0);   // far ahead
+		ai.UseCollectable(EPowerUpType.Shockwave);
+		EngineHost.Step(3);
+		Assert.Equal(EPowerUpType.Shockwave, ai.powerUps[0]);
+		Put(cars[Array.IndexOf(cars, ai) == 0 ? 1 : 0], loop.Finish - 30, 3);
+		Put(ai, loop.Finish - 40, 3);
+		EngineHost.Step(3);
+		Assert.Equal(EPowerUpType.None, ai.powerUps[0]);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(SyberioShockwave)));
 	}
 }
