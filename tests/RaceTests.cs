@@ -128,6 +128,42 @@ public class RaceTests
 		Assert.True(car.rigidbody.velocity.z > 0);
 	}
 
+	[Fact]
+	public void AICarHeldAtAWallIsFoundStuckThenBacksUpTurnsToTheClearSideAndDrivesOn()
+	{
+		Track(0);
+		SyberioCar car = race.Cars.First(c => !c.IsPlayerCar);
+		SyberioCarInputAI ai = car.AIInput;
+		// Held still at full throttle the drivetrain revs only to its clutch rpm, half the power rpm, so the
+		// stuck measure levels off near 31, under the default threshold of 40.
+		ai.StuckThreshold = 20;
+		// A wall across the racing line, reaching far to the car's left and 3 m to its right.
+		GameObject wall = new GameObject("Wall");
+		wall.layer = Scenes.WallLayer;
+		wall.transform.position = new Vector3(66, 1, 26.5f);
+		wall.AddComponent<BoxCollider>().size = new Vector3(14, 2, 1);
+		Vector3 at = new Vector3(70, car.transform.position.y, 20);
+		// The stand-in has no collision response: the car is held in front of the wall as the wall would.
+		for (int f = 0; f < 300 && !ai.IsStuck; f++)
+		{
+			car.transform.position = at;
+			car.transform.rotation = Quaternion.identity;
+			car.rigidbody.velocity = car.rigidbody.angularVelocity = Vector3.zero;
+			EngineHost.Step();
+		}
+		Assert.True(ai.IsStuck);
+		Assert.InRange(race.RaceTimeElapsed, ai.StuckIgnoreTime, ai.StuckIgnoreTime + 3);   // never in the grace time
+		EngineHost.Step(20);
+		Assert.True(ai.IsStuck && ai.LastThrottle == -1 && ai.LastSteering == 0);   // both sides blocked: straight back
+		Assert.True(car.transform.position.z < at.z - 0.5f);
+		for (int f = 0; f < 150 && ai.IsStuck; f++) EngineHost.Step();
+		Assert.False(ai.IsStuck);
+		Assert.True(car.transform.forward.x > 0.3f);   // it returned towards its right, the side clear of the wall
+		for (int f = 0; f < 300 && car.transform.position.z < 27; f++) EngineHost.Step();
+		Assert.True(car.transform.position.z >= 27 && car.transform.position.x > 73.5f);   // past the wall on that side
+		Assert.False(ai.IsStuck);
+	}
+
 	// The car rolling slowly across the first straight, heading this way: the AI's steering.
 	static float Roll(SyberioCar car, Vector3 heading)
 	{
