@@ -3,8 +3,9 @@ using UnityEngine;
 /// <summary>
 /// Engine and automatic gearbox of a car. Gear 0 is reverse, 1 neutral and 2 onwards the forward
 /// gears, so gearRatios holds one ratio per gear in that order. The engine speed follows the wheel
-/// speed through the current ratio; pulling away, the clutch slips and the engine revs up to
-/// clutchRPM with the throttle.
+/// speed through the current ratio; pulling away, or with the wheels held, the clutch slips and
+/// the engine revs up to powerRPM with the throttle. The gearbox shifts down by the wheel speed, so
+/// a slipping clutch does not hold a high gear.
 /// </summary>
 public class SyberioDrivetrain : MonoBehaviour
 {
@@ -12,7 +13,6 @@ public class SyberioDrivetrain : MonoBehaviour
     public float finalDriveRatio = 3.4f;
     public float maxTorque = 180.0f;
     public float idleRPM = 900.0f;
-    public float clutchRPM = 3000.0f;
     public float powerRPM = 6000.0f;
     public float maxRPM = 7000.0f;
     public float shiftDownRPM = 3000.0f;
@@ -44,13 +44,13 @@ public class SyberioDrivetrain : MonoBehaviour
         // Throttle against the direction of the gear is braking, not drive.
         float pedal = Mathf.Clamp01(this.gear == 0 ? -throttle : throttle);
         float wheelRPM = Mathf.Abs(forwardSpeed / wheelRadius * ratio) * 60.0f / (2.0f * Mathf.PI);
-        this.rpm = Mathf.Min(Mathf.Max(wheelRPM, Mathf.Lerp(this.idleRPM, this.clutchRPM, pedal)), this.maxRPM);
+        this.rpm = Mathf.Min(Mathf.Max(wheelRPM, Mathf.Lerp(this.idleRPM, this.powerRPM, pedal)), this.maxRPM);
 
         if (this.gear >= 2 && this.gear < this.gearRatios.Length - 1 && this.rpm > this.powerRPM)
         {
             ++this.gear;
         }
-        else if (this.gear > 2 && this.rpm < this.shiftDownRPM)
+        else if (this.gear > 2 && wheelRPM < this.shiftDownRPM)
         {
             --this.gear;
         }

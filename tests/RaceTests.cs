@@ -134,9 +134,6 @@ public class RaceTests
 		Track(0);
 		SyberioCar car = race.Cars.First(c => !c.IsPlayerCar);
 		SyberioCarInputAI ai = car.AIInput;
-		// Held still at full throttle the drivetrain revs only to its clutch rpm, half the power rpm, so the
-		// stuck measure levels off near 31, under the default threshold of 40.
-		ai.StuckThreshold = 20;
 		// A wall across the racing line, reaching far to the car's left and 3 m to its right.
 		GameObject wall = new GameObject("Wall");
 		wall.layer = Scenes.WallLayer;
