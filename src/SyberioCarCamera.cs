@@ -99,10 +99,9 @@ public class SyberioCarCamera : MonoBehaviour {
       depthOfField = gameObject.GetComponent<DepthOfField>();
       bloomAndFlares = gameObject.GetComponent<BloomAndFlares>();
 
-      // Post effects are switched off here and the session flag cleared, so every camera started
-      // later sees it false too.
-      if ( SyberioGameSession.Instance.EnablePostFX ) {
-         SyberioGameSession.Instance.EnablePostFX = false;
+      // Without post effects the camera's motion blur is switched off; the session flag is left as
+      // the player set it.
+      if ( !SyberioGameSession.Instance.EnablePostFX ) {
          var blur = (MotionBlur) Camera.mainCamera.GetComponent<MotionBlur>();
          if(null != blur) {
             blur.enabled = false;
@@ -112,6 +111,12 @@ public class SyberioCarCamera : MonoBehaviour {
       // Helper transform used only to build a level frame facing the car, for turning the tilt
       // direction into world space.
       cameraTiltTransform = (new GameObject()).transform;
+   }
+
+   void OnDestroy () {
+      if ( cameraTiltTransform ) {
+         Destroy(cameraTiltTransform.gameObject);
+      }
    }
 
 
@@ -444,18 +449,18 @@ public class SyberioCarCamera : MonoBehaviour {
          var allHits = Physics.RaycastAll(start, dir, dist + collisionHitPadding, collisionLayers);
          foreach (var h in allHits)
          {
-            if( !h.collider.isTrigger ) {
+            // The hits come in no set order, so the nearest solid one is kept.
+            if( !h.collider.isTrigger && ( !didHit || h.distance < hit.distance ) ) {
                didHit = true;
                hit = h;
-               break;
             }
          }
       }
 
       if (didHit) {
-         // dir * percent * dist is dir * (hit.distance - padding), so a hit closer than the
-         // padding puts the camera past the start point.
-         percent = ((hit.distance - collisionHitPadding) / dist);
+         // dir * percent * dist is dir * (hit.distance - padding); a hit closer than the padding
+         // puts the camera on the start point, not past it.
+         percent = Mathf.Max(0f, (hit.distance - collisionHitPadding) / dist);
          hitLoc = start + dir * percent * dist;
       }
       return hitLoc;
@@ -469,7 +474,7 @@ public class SyberioCarCamera : MonoBehaviour {
 
          int lineHeight = 20;
 
-         if(targetCar) {
+         if(targetCar && null != targetCar.Controls) {
             debugString += "\nRPM: " + targetCar.Controls.Drivetrain.rpm.ToString() + " RPM";
             numLines ++;
             // Displays gear minus one.
@@ -492,10 +497,13 @@ public class SyberioCarCamera : MonoBehaviour {
          currentTarget = 0;
       }
 
-      // Skips null slots; loops forever if every slot is null, and an empty array throws on
-      // indexing.
-      while ( null == (targetCar = cars[currentTarget]) ) {
+      // Skips null slots, trying each slot at most once.
+      int slotsLeft = cars.Length;
+      while ( slotsLeft-- > 0 && null == (targetCar = cars[currentTarget]) ) {
          currentTarget = (currentTarget + 1) % cars.Length;
+      }
+      if ( null == targetCar ) {
+         return;
       }
       targetAI = targetCar.GetComponent<SyberioCarInputAI>();
       FollowerCameraSyncToVehicle();
@@ -509,7 +517,7 @@ public class SyberioCarCamera : MonoBehaviour {
       // Scans downward so the lowest-index player car wins; with no player car the old target
       // stays and is resynced.
       for(;i >= 0; --i) {
-         if(cars[i].IsPlayerCar) {
+         if(null != cars[i] && cars[i].IsPlayerCar) {
             target = cars[i];
             targetIndex = i;
          }

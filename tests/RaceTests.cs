@@ -188,6 +188,29 @@ public class RaceTests
 	}
 
 	[Fact]
+	public void ChaseCameraTurnsMotionBlurOffOnlyWithoutPostEffectsAndKeepsTheSetting()
+	{
+		Track(0);
+		Assert.False(Camera.main.GetComponent<MotionBlur>().enabled);
+		Load("Track01_Mobile_02");
+		SyberioGameSession.Instance.enablePostFX = true;
+		EngineHost.Step(2);
+		Assert.True(SyberioGameSession.Instance.EnablePostFX);
+		Assert.True(Camera.main.GetComponent<MotionBlur>().enabled);
+	}
+
+	[Fact]
+	public void ChaseCameraFindsThePlayersCarPastAnEmptySlot()
+	{
+		Track(0);
+		SyberioCarCamera cam = Camera.main.GetComponent<SyberioCarCamera>();
+		race.Cars[System.Array.IndexOf(race.Cars, race.PlayerCar) == 0 ? 1 : 0] = null;
+		cam.TargetNextCar();
+		cam.TargetPlayerCar();
+		Assert.Same(race.PlayerCar, cam.TargetCar);
+	}
+
+	[Fact]
 	public void FinishShowsTheResultsAndGoldTimeThenNextRaceLoadsTheNextTrack()
 	{
 		Track(125);
