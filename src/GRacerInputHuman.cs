@@ -191,12 +191,12 @@ public class GRacerInputHuman : SyberioCarInputHuman
 					if( lastSteering > 0 )
 					{
 						// Removes half the dead zone from each side and rescales, so with 0.2 a
-						// raw 0.1 becomes 0 and raw 1 stays 1.
-						lastSteering = ( lastSteering - ( _deadZonePerc / 2 ) ) * 2 / ( 2 - _deadZonePerc );
+						// raw 0.1 or less becomes 0 and raw 1 stays 1.
+						lastSteering = Mathf.Max( 0, ( lastSteering - ( _deadZonePerc / 2 ) ) * 2 / ( 2 - _deadZonePerc ) );
 					}
 					else
 					{
-						lastSteering = ( lastSteering + ( _deadZonePerc / 2 ) ) * 2 / ( 2 - _deadZonePerc );
+						lastSteering = Mathf.Min( 0, ( lastSteering + ( _deadZonePerc / 2 ) ) * 2 / ( 2 - _deadZonePerc ) );
 					}
 
 					controlledCar.InputSteeringValue( lastSteering );

@@ -580,11 +580,13 @@ public class HUD : MonoBehaviour
 
 	/// <summary>
 	/// The format is mm:ss:hh, with hundredths in the last field. For example, 125.37 gives 2
-	/// minutes, then 5.37 s, which reads "02:05:37". Minutes are not capped at 99.
+	/// minutes, then 5.37 s, which reads "02:05:37"; 59.996 rounds to "01:00:00". Minutes are not
+	/// capped at 99.
 	/// </summary>
 	public static string ToTime(float Seconds)
 	{
 		string result = "";
+		Seconds = Mathf.RoundToInt(Seconds * 100.0f) / 100.0f;
 		int minutes = 0;
 		if (Seconds >= 60.0f)
 		{

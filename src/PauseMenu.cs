@@ -364,8 +364,10 @@ public class PauseMenu : MonoBehaviour{
 		// only when help newly opens.
 		bool lastHelpState = false;
 		
-		// Hovering the toolbar hides both panels; the cell hover below reopens the matching one.
+		// Hovering the toolbar hides both panels and gives it the focus; the cell hover below
+		// reopens the matching panel.
 		if (bigToolbar.Contains(Event.current.mousePosition)) {
+			pauseOptionsInt = 0;
 			showOptions = false;
 			lastHelpState = showHelp;
 			showHelp = false;

@@ -144,16 +144,11 @@ public class SyberioMainMenuKeyController : MonoBehaviour {
 				break;			
 			}
 		}
-        // A negative throttle acts as back without the timer, so it fires every frame while held;
-        // only Escape is throttled.
-        if (Input.GetAxis("Throttle_Android") < 0f || (Input.GetKeyDown(KeyCode.Escape) && xboxTimedOut()))
+        // A negative throttle or Escape acts as back; both wait for the timer, so a held throttle
+        // repeats at its rate.
+        if ((Input.GetAxis("Throttle_Android") < 0f || Input.GetKeyDown(KeyCode.Escape)) && xboxTimedOut())
         {
-            // The timer is reset from Handbrake, not from the throttle axis that triggered the
-            // branch.
-            if (Input.GetAxis("Handbrake") > 0f)
-            {
-                resetXboxTimer();
-            }
+            resetXboxTimer();
             switch (currentView)
 			{
 			

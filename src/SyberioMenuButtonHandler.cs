@@ -91,7 +91,7 @@ public class SyberioMenuButtonHandler : MonoBehaviour
 					return;
 				}
 				RaycastHit hit;
-				Ray ray = Camera.current.ScreenPointToRay(t.position);
+				Ray ray = Camera.main.ScreenPointToRay(t.position);
 				
 				if(Physics.Raycast(ray, out hit)) 
 				{
@@ -186,7 +186,7 @@ public class SyberioMenuButtonHandler : MonoBehaviour
 	{
 		// Buttons in the key controller's list keep their highlight after the pointer leaves, so
 		// the keyboard selection stays visible.
-		if(null != keyController && indexOf(keyController.MenuButtonList,gameObject) == -1)
+		if(null == keyController || indexOf(keyController.MenuButtonList,gameObject) == -1)
 		{
 			deselectThisButton();
 		}

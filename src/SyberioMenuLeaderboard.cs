@@ -152,15 +152,16 @@ public class SyberioMenuLeaderboard : MonoBehaviour
             string position;
             string name;
             string value;
-            // Rows are expected as "position name value"; lines without a space are dropped, and
-            // lines with only one space add a position but no name or value.
+            // Rows are expected as "position name value", the value after the last space, so a
+            // name may hold spaces; lines without a space are dropped, and lines with only one
+            // space add a position but no name or value.
             int firstSpacePos = line.IndexOf(" ");
             if (firstSpacePos >= 0)
             {
                 position = line.Substring(0, firstSpacePos);
                 positions.Add(position);
-                int secondSpacePos = line.IndexOf(" ", firstSpacePos + 1);
-                if (secondSpacePos >= 0)
+                int secondSpacePos = line.LastIndexOf(" ");
+                if (secondSpacePos > firstSpacePos)
                 {
                     name = line.Substring(firstSpacePos + 1, secondSpacePos - firstSpacePos - 1);
                     names.Add(name);
@@ -269,6 +270,7 @@ public class SyberioMenuLeaderboard : MonoBehaviour
     private string ToTime(float Seconds)
     {
         string Time = null;
+        Seconds = Mathf.RoundToInt(Seconds * 100) / 100f;
         if (Seconds >= 60)
         {
             Time += Mathf.Floor(Seconds / 60).ToString("00");

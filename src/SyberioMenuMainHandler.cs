@@ -131,8 +131,8 @@ public class SyberioMenuMainHandler : MonoBehaviour {
             SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpMusicVolume = SyberioLazySingletonComponent<SyberioAudioManager>.Instance.MusicVolume;
             SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpSfxVolume = SyberioLazySingletonComponent<SyberioAudioManager>.Instance.EffectVolume;
 			SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpGraphicsQuality = (int)QualitySettings.currentLevel;
-			SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpGraphicsResolutionX = Screen.currentResolution.width;
-			SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpGraphicsResolutionY = Screen.currentResolution.height;
+			SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpGraphicsResolutionX = Screen.width;
+			SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpGraphicsResolutionY = Screen.height;
 			SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpEnableFullScreen = Screen.fullScreen;
 			SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpEnablePostFX = SyberioLazySingletonComponent<SyberioGameSession>.Instance.EnablePostFX;
 			SyberioMenuOptions handler = GameObject.Find("2DMenuHandler").GetComponent<SyberioMenuOptions>();
@@ -519,15 +519,15 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Reverse of the view mapping. View 5 stores ECarPrefabs.Count, not ComingSoon, and leaves
-	/// selectedCar unchanged. Any other view stores AstonMartin.
+	/// Reverse of the view mapping. View 5 stores ECarPrefabs.ComingSoon and leaves selectedCar
+	/// unchanged. Any other view stores AstonMartin.
 	/// </summary>
 	void SaveCarSelection()
 	{
 		switch (CurrentView)
 		{
         case 5:
-            GRacerGamePlaySession.Instance.PlayerCarPrefab = GRacerRace.ECarPrefabs.Count;
+            GRacerGamePlaySession.Instance.PlayerCarPrefab = GRacerRace.ECarPrefabs.ComingSoon;
             break;
 		case 4:
 			GRacerGamePlaySession.Instance.PlayerCarPrefab = GRacerRace.ECarPrefabs.GT40;

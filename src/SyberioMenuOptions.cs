@@ -235,7 +235,7 @@ public class SyberioMenuOptions : MonoBehaviour {
 			GUI.Box(boxMusic,"music volume",styleOptionsBoxActive);
 			pauseOptionsInt = 1;
 		}else{
-			GUI.Box(boxMusic,"music volume",styleOptionsBoxActive);
+			GUI.Box(boxMusic,"music volume",styleOptionsBox);
 		}
 		
 		musicVolume = GUI.HorizontalSlider (new Rect (screenMiddleX-108, screenMiddleY-45, 338, 16), musicVolume, 0.0F, 1.0F);
@@ -260,7 +260,7 @@ public class SyberioMenuOptions : MonoBehaviour {
 			GUI.Box(boxEffect,"sfx volume",styleOptionsBoxActive);
 			pauseOptionsInt = 2;
 		}else{
-			GUI.Box(boxEffect,"sfx volume",styleOptionsBoxActive);
+			GUI.Box(boxEffect,"sfx volume",styleOptionsBox);
 		}
 		
 		sfxVolume = GUI.HorizontalSlider (new Rect (screenMiddleX-108, screenMiddleY+64, 338, 16), sfxVolume, 0.0F, 1.0F);

@@ -62,6 +62,16 @@ public class CarTests
 	}
 
 	[Fact]
+	public void PhoneControllerPadTouchInsideTheDeadZoneDoesNotSteer()
+	{
+		Drive();
+		AndroidInput.secondaryTouchEnabled = true;
+		AndroidInput.SetSecondaryTouches(new Touch { position = new Vector2(195, 180) });   // just right of the steering pad's centre (186)
+		EngineHost.Step();
+		Assert.Equal(0f, car.Controls.SteerInput);
+	}
+
+	[Fact]
 	public void ResetButtonPutsAFlippedCarBackOnThePathWithAFlash()
 	{
 		Drive();

@@ -49,6 +49,35 @@ public class HostTests
 		Assert.Null(Object.FindObjectOfType(typeof(PauseMenu)));
 	}
 
+	static void Hover(string text)
+	{
+		Rect r = GUI.Drawn.First(d => d.text == text).rect;
+		Input.SetMousePosition(new Vector3(r.center.x, Screen.height - r.center.y, 0));
+		EngineHost.Step();
+	}
+
+	[Fact]
+	public void PauseToolbarTakesTheKeysBackAfterTheMouseLeftAVolumeRow()
+	{
+		Load("Track01_Mobile_02");
+		EngineHost.Step(5);
+		Input.SetAxis("InGamePause_Android", 1);
+		EngineHost.Step();
+		Input.SetAxis("InGamePause_Android", 0);
+		EngineHost.Step();
+		float music = SyberioAudioManager.Instance.MusicVolume;
+		Hover("options");
+		Hover("music volume");
+		Hover("help");
+		Input.SetMousePosition(Vector3.zero);
+		EngineHost.Step();
+		Input.SetKey(KeyCode.LeftArrow, true);
+		EngineHost.Step();
+		Input.SetKey(KeyCode.LeftArrow, false);
+		Assert.Equal(music, SyberioAudioManager.Instance.MusicVolume);
+		Assert.False(Drew("controls"));   // the toolbar moved from help to quit
+	}
+
 	[Fact]
 	public void MenuStartLogsTheLaunchMetric()
 	{

@@ -38,6 +38,22 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void LeaderboardTimeRowKeepsANameWithASpace()
+	{
+		using (ScoreScene s = new ScoreScene())
+		{
+			s.As("ann lee");
+			s.Board.addToLeaderBoard(1, 80.5f);
+			s.Read(() => s.Board.bufferLeaderBoard(1), s.Board.getLeaderBoard, t => t.Contains("ann lee"));
+			SyberioMenuLeaderboard menu = new GameObject("leaderboard").AddComponent<SyberioMenuLeaderboard>();
+			EngineHost.Step();
+			menu.enable();
+			Assert.True(Until(() => Texts("Label").Length == 3));
+			Assert.Equal(new[] { "1)", "ann lee", "01:20:50" }, Texts("Label"));
+		}
+	}
+
+	[Fact]
 	public void AchievementsScreenListsEveryPossibleAchievementAndMarksTheEarned()
 	{
 		using (ScoreScene s = new ScoreScene())
@@ -119,6 +135,19 @@ public class MenuTests
 		Assert.Equal(2, keys.currentButton);
 		Assert.Equal(2, SyberioMenu2D.Menu2DInt);
 		Assert.True(Drew("controls", "Box"));
+	}
+
+	[Fact]
+	public void HeldThrottleBackLeavesOneViewAtATime()
+	{
+		Menu();
+		Key(KeyCode.Return);
+		Key(KeyCode.Return);
+		Assert.Equal(SyberioMenuMainHandler.Menu_SingleRaceCarSelection, SyberioMenuMainHandler.CurrentView);
+		Input.SetAxis("Throttle_Android", -1);
+		EngineHost.Step(3);
+		Input.SetAxis("Throttle_Android", 0);
+		Assert.Equal(SyberioMenuMainHandler.Menu_ChooseTrackTrack, SyberioMenuMainHandler.CurrentView);
 	}
 
 	[Fact]
