@@ -49,7 +49,7 @@ public class SyberioAchievementsMeasurer : MonoBehaviour {
 		}
 		// Car and race are looked up each frame until found, because they may not exist when Start
 		// runs.
-		if (null == PlayerCar)
+		if (null == PlayerCar && SyberioExplicitSingletonComponent<SyberioRace>.InstanceExists)
 		{
 			PlayerCar = SyberioExplicitSingletonComponent<SyberioRace>.Instance.PlayerCar as GRacerCar;
 		}		

@@ -329,7 +329,7 @@ public class SyberioCar : MonoBehaviour
             dir_.Normalize();
             Debug.DrawRay(transform.position, dir_, Color.red);
 
-            if (Vector3.Dot(myFwd_, dir_) < Mathf.Cos(wrongWayToleranceAngle))
+            if (Vector3.Dot(myFwd_, dir_) < Mathf.Cos(wrongWayToleranceAngle * Mathf.Deg2Rad))
             {
                 // IsWrongWay turns on only after wrongWayTimeMax (2 s) of continuous wrong
                 // heading. A single frame with an acceptable heading resets the timer.
@@ -642,6 +642,7 @@ public class SyberioCar : MonoBehaviour
                     out hitInfo, this.ResetRaycastIncrements + 1.0f, this.ResetRaycastLayersToCheck))
                 {
                     hitHeightTest += this.ResetRaycastIncrements;
+                    r.origin += Vector3.up * this.ResetRaycastIncrements;
                 }
 
                 if (hitHeightTest < this.ResetRaycastMaxHeight)

@@ -235,8 +235,8 @@ public class SyberioCarInputAI : Vehicle, ISyberioTrainable<SyberioCarInputAI>
                     ControlledCar.ResetOnPath(ref clampingToPathNode);
                     clampingToPathNode = null;
                     // clampToPathSpeed holds metres per tick, not metres per second, so the
-                    // handed-over velocity is scaled by the fixed step.
-                    rigidbody.velocity = transform.forward * clampToPathSpeed;
+                    // handed-over velocity is divided by the fixed step.
+                    rigidbody.velocity = transform.forward * clampToPathSpeed / Time.fixedDeltaTime;
                 }
 
                 UpdateIdealDirection();
@@ -835,9 +835,9 @@ public class SyberioCarInputAI : Vehicle, ISyberioTrainable<SyberioCarInputAI>
     {
         for (int i = 0; i < DimensionCount; ++i)
         {
-            // Each dimension is jittered by up to 10% of its own value, so zero-valued dimensions
-            // stay at zero; randomFactor is not used.
-            SetDimension(i, GetDimension(i) * (1.0f + UnityEngine.Random.Range(-0.1f, 0.1f)));
+            // Each dimension is jittered by up to randomFactor of its own value, so zero-valued
+            // dimensions stay at zero.
+            SetDimension(i, GetDimension(i) * (1.0f + UnityEngine.Random.Range(-randomFactor, randomFactor)));
         }
     }
 

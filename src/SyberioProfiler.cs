@@ -108,9 +108,9 @@ public class SyberioProfiler : List<SyberioProfiler>
 
         foreach (SyberioProfiler SyberioProfiler in this)
         {
-            // A child's t% is against this node's elapsed time. Its p% is against the parentTime
+            // A child's p% is against this node's elapsed time. Its t% is against the totalTime
             // passed in from the top.
-            SyberioProfiler.Print(indent, parentTime, elapsed);
+            SyberioProfiler.Print(indent, elapsed, totalTime);
         }
         // Printing resets the counters, so each print covers only the time since the previous
         // print.

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 using static Engine;
@@ -98,6 +101,37 @@ public class HostTests
 		string text = Run(new Options { Profile = true, Frames = 40 });
 		Assert.Contains("] frame: t", text);
 		Assert.Contains("] \tSplash: t", text);
+	}
+
+	[Fact]
+	public void ProfilerGivesANestedNodeItsShareOfTheTreeAndOfItsParent()
+	{
+		Load("Splash", new Options { Profile = true });
+		using (new SyberioProfileMarker("race", false))
+		{
+			Thread.Sleep(30);
+			using (new SyberioProfileMarker("car", false))
+			{
+				Thread.Sleep(30);
+				using (new SyberioProfileMarker("wheel", false)) Thread.Sleep(30);
+			}
+		}
+		var log = new List<string>();
+		EngineHost.Log += log.Add;
+		EngineHost.Step(30);
+		EngineHost.Log -= log.Add;
+		string text = string.Join("\n", log);
+		double[] car = Shares(text, "\tcar"), wheel = Shares(text, "\t\twheel");
+		// wheel's share of the tree (t) is its share of car (p) times car's share of the tree
+		double expected = wheel[1] * car[0] / 100;
+		Assert.InRange(wheel[0], expected - 0.1, expected + 0.1);
+	}
+
+	// A profiler line's t% and p%.
+	static double[] Shares(string text, string node)
+	{
+		Match m = Regex.Match(text, node + @": t([\d.,]+)% p([\d.,]+)%");
+		return new[] { double.Parse(m.Groups[1].Value), double.Parse(m.Groups[2].Value) };
 	}
 
 	[Fact]

@@ -62,6 +62,18 @@ public class RaceTests
 	}
 
 	[Fact]
+	public void PlayerCarHeadedMoreThan90DegreesFromTheNextCheckPointIsGoingTheWrongWay()
+	{
+		Track();
+		SyberioCar car = race.PlayerCar;
+		Vector3 toNext = cps[0].transform.position - car.transform.position;
+		toNext.y = 0;
+		car.transform.rotation = Quaternion.LookRotation(Quaternion.AngleAxis(100, Vector3.up) * toNext);
+		EngineHost.Step(70);   // held for more than 2 s
+		Assert.True(car.IsWrongWay);
+	}
+
+	[Fact]
 	public void PositionsRankFinishedCarsThenNextCheckPointThenDistanceToIt()
 	{
 		Track();
@@ -126,6 +138,7 @@ public class RaceTests
 		EngineHost.Step(2);
 		Assert.False(car.rigidbody.isKinematic);
 		Assert.True(car.rigidbody.velocity.z > 0);
+		Assert.True(car.rigidbody.velocity.z > 15);   // it keeps the rail speed, at least 80 km/h
 	}
 
 	[Fact]

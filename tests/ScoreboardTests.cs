@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using static Engine;
@@ -23,6 +24,21 @@ public class ScoreboardTests
 				EngineHost.Step(2);
 				return Drew("1 ann 100", "Box");
 			}));
+		}
+	}
+
+	[Fact]
+	public void AchievementsWaitWithoutFailingWhileThereIsNoRaceYet()
+	{
+		using (ScoreScene s = new ScoreScene())
+		{
+			SyberioRace.Instance = null;
+			new GameObject("Race").AddComponent<SyberioAchievementsMeasurer>();
+			var log = new List<string>();
+			EngineHost.Log += log.Add;
+			EngineHost.Step(3);
+			EngineHost.Log -= log.Add;
+			Assert.DoesNotContain(log, line => line.Contains("Exception"));
 		}
 	}
 
