@@ -20,10 +20,10 @@ public class GRacerCarInputAI : SyberioCarInputAI
 		base.Start();
 
 		controlledCar = ControlledCar as GRacerCar;
-		// Each new AI starts 7 frames later than the previous one, so homing checks of several
-		// cars don't land on the same frame.
+		// Each new AI starts 7 frames later than the previous one, wrapping within the interval, so
+		// homing checks of several cars don't land on the same frame.
 		targetingTimer = targetingInterval + targetingIntervalOffset;
-		targetingIntervalOffset += 7;
+		targetingIntervalOffset = (targetingIntervalOffset + 7) % targetingInterval;
 	}
 
 	public override void Update()

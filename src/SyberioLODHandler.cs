@@ -40,7 +40,8 @@ public class SyberioLODHandler : MonoBehaviour
 		LODTime = Random.Range(0f, LODTimeOffset);
 		
 		// Turn on the current mesh
-		SwitchLOD();
+		if(LODs != null && ActiveDistances != null)
+			SwitchLOD();
 	}
 	
 	private void Update()

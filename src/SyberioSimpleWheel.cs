@@ -145,6 +145,7 @@ public class SyberioSimpleWheel : MonoBehaviour {
 				// origin.
 				brakeGraphic.position = transform.position + (-transform.up*(_settings.suspensionRange));
 				wheelVelo *= 0.9f;
+				groundSpeed = brakeGraphic.InverseTransformDirection(wheelVelo);
 			}
 			// steering wheel animation
 			if(steerWheel){ 

@@ -123,7 +123,7 @@ public class SyberioSkidmarks : MonoBehaviour
         // that predecessor's slot has since been reused.
         int firstMarkToShow = numMarks - maxMarks;
         for (int i = 0; i < endIndex; i++)
-            if (skidmarks[i].lastIndex != -1 && skidmarks[i].lastIndex > firstMarkToShow)
+            if (skidmarks[i].lastIndex != -1 && skidmarks[i].lastIndex >= firstMarkToShow)
                 ++markSectionCount;
 
         // The buffers are reallocated only when the quad count changes. mesh.Clear below must come
@@ -142,7 +142,7 @@ public class SyberioSkidmarks : MonoBehaviour
         markSectionCount = 0;
         for (int i = 0; i < endIndex; i++)
         {
-            if (skidmarks[i].lastIndex != -1 && skidmarks[i].lastIndex > firstMarkToShow)
+            if (skidmarks[i].lastIndex != -1 && skidmarks[i].lastIndex >= firstMarkToShow)
             {
                 var curr = skidmarks[i];
                 var last = skidmarks[curr.lastIndex % maxMarks];

@@ -50,6 +50,7 @@ public class SyberioTractionHelper : MonoBehaviour {
 
 			if(useSimpleWheels){
 				foreach(var wheel in simpleWheels){
+					if(null == wheel){ continue; }
 					// Grip drops only when steering and slide have opposite signs, e.g. 0.1 * 3
 					// rad/s yaw = 0.3, so the scale is 0.7. Clamp01 keeps the scale within 0..1.
 					if(angle * wheel.steering < 0) { 
@@ -62,6 +63,7 @@ public class SyberioTractionHelper : MonoBehaviour {
 				}
 			}else{
 				foreach(var wheel in front){
+					if(null == wheel){ continue; }
 					if(angle * wheel.steering < 0) { 
 						// only if going at steer angle
 						float curFactor = compensationFactor*breaksFactor;

@@ -302,7 +302,7 @@ public abstract class SyberioTrainer<T> : SyberioExplicitSingletonComponent<Sybe
             }
             
             
-            GUI.Box(new Rect((Screen.height - lineCount * lineHeight) / 2, 160, maxLineLength * avgPixelCharWidth, lineCount * lineHeight), debugInfo);
+            GUI.Box(new Rect(160, (Screen.height - lineCount * lineHeight) / 2, maxLineLength * avgPixelCharWidth, lineCount * lineHeight), debugInfo);
         }
     }
 }
