@@ -200,10 +200,10 @@ public static partial class Scenes
 		Add<SyberioShockwave>(shock);
 
 		SetField(Add(Prefab("Prefabs/Powerups/Shield"), "SyberioShield"), "shieldClip", Clip("shield", 2));
-		// The boost's push is a velocity change each physics step at the height of the car's centre of mass: 0.15 m/s.
+		// The boost's push is a force at the height of the car's centre of mass: 9000 N, 7.5 m/s each second on a car of 1200 kg.
 		Component boost = Add(Prefab("Prefabs/Powerups/Boost"), "SyberioBoost");
 		SetField(boost, "boostClip", Clip("boost", 2));
-		SetField(boost, "boostForwardPower", 0.15f);
+		SetField(boost, "boostForwardPower", 9000f);
 		SetField(boost, "boostDownforcePower", 0f);
 
 		GameObject sparks = Prefab("Prefabs/Effects/CollisionSparks_Mobile", false);

@@ -23,7 +23,7 @@ class SyberioBoost : MonoBehaviour
 	private GameObject CameraObject;
 	
 	public AudioClip boostClip;
-	public float boostVolume = 5f;
+	public float boostVolume = 1f;
 	private SyberioAudioSource audioSource;
 
 	private float FOVsave = 60.0f;
@@ -73,6 +73,7 @@ class SyberioBoost : MonoBehaviour
 
 		if (SyberioGameSession.Instance.EnablePostFX)
 		{
+			CameraObject = Camera.main.gameObject;
 			camBlur = (Camera.main as Camera).GetComponent<MotionBlur>();
 
 			if (camBlur == null)
@@ -108,8 +109,14 @@ class SyberioBoost : MonoBehaviour
 				if( gameObject ) { gameObject.SetVisible( false ); }
 
 				boostTimer = 0.0f;
+
+				//reset wheel grip
+				foreach( SyberioWheel wheel in this.gripWheels )
+				{
+					wheel.GripScale = 1.0f;
+				}
 			}
-			if (camBlur && SyberioGameSession.Instance.EnablePostFX && (Camera.main.GetComponent<SyberioCarCamera>().TargetCar).transform == owner.transform)
+			if (camBlur && SyberioGameSession.Instance.EnablePostFX && Camera.main.GetComponent<SyberioCarCamera>().TargetCar && (Camera.main.GetComponent<SyberioCarCamera>().TargetCar).transform == owner.transform)
 			{
 				//add camera blur
 				camBlur.blurAmount = Mathf.Min((boostTimer / boostDuration) * 1.4f, 0.7f);
@@ -119,14 +126,6 @@ class SyberioBoost : MonoBehaviour
 			{
 				camBlur.blurAmount = 0.0f;
 				camBlur.enabled = false;
-			}
-
-			//reset wheel grip
-			foreach( SyberioWheel wheel in this.gripWheels )
-			{
-				// Grip is reset every frame while the boost runs, so the scale set in Activate
-				// only lasts until the next Update.
-				wheel.GripScale = 1.0f;
 			}
 		}
 
@@ -166,16 +165,14 @@ class SyberioBoost : MonoBehaviour
 			if( thisCar.AirborneStatus >= SyberioCar.AirborneLevel.OffroadFlat )
 			{
 				Vector3 boostPowerWorldPoint = myTransform.TransformPoint( boostPowerOffset );
-				// VelocityChange ignores mass, so 20000 is applied straight to velocity each
-				// physics step.
-				body.AddForceAtPosition( boostForwardPower * myTransform.forward, boostPowerWorldPoint, ForceMode.VelocityChange );
+				body.AddForceAtPosition( boostForwardPower * myTransform.forward, boostPowerWorldPoint, ForceMode.Force );
 			}
 
 			if( boostDownforcePower != 0 )
 			{
 				Vector3 boostDownforceWorldPoint = myTransform.TransformPoint( boostDownforceOffset );
 				// add downforce to push the car down so the wheels can grab onto the ground better
-				body.AddForceAtPosition( boostDownforcePower * Vector3.up * -1f, boostDownforceWorldPoint, ForceMode.VelocityChange );
+				body.AddForceAtPosition( boostDownforcePower * Vector3.up, boostDownforceWorldPoint, ForceMode.Force );
 			}
 		}
 	}
@@ -195,7 +192,7 @@ class SyberioBoost : MonoBehaviour
 
 		if( audioSource != null && boostClip != null )
 		{
-			this.audio.PlayOneShot( boostClip, boostVolume );
+			this.audio.PlayOneShot( boostClip );
 		}
 	}
 }
