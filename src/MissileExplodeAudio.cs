@@ -19,10 +19,10 @@ public class MissileExplodeAudio : MonoBehaviour {
 			audioSource.AudioSource.rolloffMode = AudioRolloffMode.Logarithmic;
 			
 			// Setting Volume applies the category scaling to the AudioSource before the one-shot
-			// plays, and the one-shot's volume scale is multiplied on top of that.
+			// plays.
 			audioSource.Volume = boomVolume;
 			
-			audioSource.AudioSource.PlayOneShot(boomClip, boomVolume);
+			audioSource.AudioSource.PlayOneShot(boomClip);
 		}
 	}
 	
@@ -33,5 +33,5 @@ public class MissileExplodeAudio : MonoBehaviour {
 	
 	public AudioClip boomClip;
 	
-	public float boomVolume = 100f;
+	public float boomVolume = 1f;
 }

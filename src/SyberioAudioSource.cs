@@ -9,7 +9,7 @@ public class SyberioAudioSource : MonoBehaviour {
 	public AudioSource AudioSource;
 	
 	/// <summary>
-	/// -1 marks a volume that has not been set yet. ApplyVolume would multiply by it as it stands.
+	/// -1 marks a volume that has not been set yet; ApplyVolume then uses 1.
 	/// </summary>
 	private float innerVolume = -1f;
 	
@@ -36,10 +36,11 @@ public class SyberioAudioSource : MonoBehaviour {
 	
 	public void ApplyVolume() {
 		if (null != AudioSource) {
+			float volume = (innerVolume < 0f) ? 1f : innerVolume;
 			if(Category == SyberioAudioManager.EAudioCategories.Music) {
-				AudioSource.volume = innerVolume * SyberioLazySingletonComponent<SyberioAudioManager>.Instance.MusicVolume * SyberioLazySingletonComponent<SyberioAudioManager>.Instance.DampMultiplier;
+				AudioSource.volume = volume * SyberioLazySingletonComponent<SyberioAudioManager>.Instance.MusicVolume * SyberioLazySingletonComponent<SyberioAudioManager>.Instance.DampMultiplier;
 			} else {
-				AudioSource.volume = innerVolume * SyberioLazySingletonComponent<SyberioAudioManager>.Instance.EffectVolume * SyberioLazySingletonComponent<SyberioAudioManager>.Instance.DampMultiplier;
+				AudioSource.volume = volume * SyberioLazySingletonComponent<SyberioAudioManager>.Instance.EffectVolume * SyberioLazySingletonComponent<SyberioAudioManager>.Instance.DampMultiplier;
 			}
 		}
 	}

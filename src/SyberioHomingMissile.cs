@@ -33,7 +33,7 @@ public class SyberioHomingMissile : Vehicle
 	private float createdTime;
 
 	public AudioClip boomClip;
-	public float boomVolume = 100;
+	public float boomVolume = 1;
 	private SyberioAudioSource audioSource;
 
 	public float MaxCamShakeDistance = 30;
@@ -48,7 +48,7 @@ public class SyberioHomingMissile : Vehicle
 		if( null == explosionPrefab )
 		{
 			explosionPrefab = Resources.Load( explosionPrefabPath, typeof( GameObject ) );
-			GameObject.Instantiate( explosionPrefab, this.transform.position, this.transform.rotation );
+			GameObject.Destroy( GameObject.Instantiate( explosionPrefab, this.transform.position, this.transform.rotation ) );
 		}
 	}
 
@@ -67,7 +67,7 @@ public class SyberioHomingMissile : Vehicle
 			audioSource.AudioSource.maxDistance = 500;
 			audioSource.AudioSource.rolloffMode = AudioRolloffMode.Logarithmic;
 			audioSource.Volume = boomVolume;
-			audioSource.AudioSource.PlayOneShot(boomClip, boomVolume);
+			audioSource.AudioSource.PlayOneShot(boomClip);
 		}
 
 		createdTime = Time.time;

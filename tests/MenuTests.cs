@@ -208,6 +208,18 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void OptionsVolumeReachesASourceWhoseOwnVolumeWasNeverSet()
+	{
+		Menu();
+		SyberioAudioSource source = new GameObject("sound").AddComponent<SyberioAudioSource>();
+		source.Category = SyberioAudioManager.EAudioCategories.Music;
+		source.AudioSource = source.gameObject.AddComponent<AudioSource>();
+		Press("buttonOptions");
+		Key(KeyCode.LeftArrow);
+		Assert.Equal(SyberioAudioManager.Instance.MusicVolume, source.AudioSource.volume, 4);
+	}
+
+	[Fact]
 	public void HelpShowsTheControlsThenThePowerUps()
 	{
 		Menu();

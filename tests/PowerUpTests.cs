@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -87,6 +88,74 @@ public class PowerUpTests
 		Vector3 toTarget = target.transform.position - homing.transform.position;
 		Assert.True(Vector3.Angle(Flat(homing.transform.forward), Flat(toTarget)) < 5);
 		Assert.True(Vector3.Angle(Flat(straight.transform.forward), along * Vector3.forward) < 1);
+	}
+
+	[Fact]
+	public void FirstMissileSpawnsNoExplosionAndItsBlastSoundsAtTheEffectsVolume()
+	{
+		Race();
+		// As at the first missile of a session: the explosion is not loaded yet.
+		typeof(SyberioHomingMissile).GetField("explosionPrefab", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		UnityEngine.Object prefab = Resources.Load("Prefabs/Powerups/MissileMobile", typeof(GameObject));
+		var missile = ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<SyberioHomingMissile>();
+		Put(missile, 20, 0);
+		EngineHost.Step();
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(MissileExplodeAudio)));
+
+		missile.Explode();
+		EngineHost.Step();
+		var boom = (MissileExplodeAudio)UnityEngine.Object.FindObjectOfType(typeof(MissileExplodeAudio));
+		Assert.Equal(SyberioAudioManager.Instance.EffectVolume, boom.GetComponent<SyberioAudioSource>().AudioSource.volume, 4);
+	}
+
+	// The boost attached to the car (SyberioBoost, internal to the game).
+	static Component Boost(GRacerCar car)
+	{
+		foreach (Transform t in car.BoostOffset) return t.GetComponent("SyberioBoost");
+		return null;
+	}
+
+	[Fact]
+	public void BoostPushesAGroundedCarOnHoldsItDownAndKeepsItsGripUntilItEnds()
+	{
+		Race();
+		GRacerCar car = (GRacerCar)SyberioRace.Instance.PlayerCar;
+		Component boost = Boost(car);
+		Scenes.SetField(boost, "boostDownforcePower", -10000f);   // the boost's own downforce
+		Scenes.SetField(boost, "gripWheels", car.Controls.wheels);
+		Scenes.SetField(boost, "wheelGripScale", 1.5f);
+		float y = car.transform.position.y;
+
+		Use(car, EPowerUpType.Boost);
+		EngineHost.Step(15);
+		Assert.True(car.IsBoosting);
+		Assert.InRange(car.rigidbody.velocity.magnitude, 1f, 10f);   // 9000 N on 1200 kg for half a second
+		Assert.Equal(1.5f, car.Controls.wheels[0].GripScale);
+		car.transform.position += Vector3.up * 5;   // off a jump, the downforce brings it down
+		EngineHost.Step(10);
+		Assert.True(car.transform.position.y < y + 5);
+		EngineHost.Step(70);
+		Assert.False(car.IsBoosting);
+		Assert.Equal(1f, car.Controls.wheels[0].GripScale);
+	}
+
+	[Fact]
+	public void BoostWithPostEffectsAddsTheMissingBlurAndLeavesItOffWhenTheCameraFollowsNoCar()
+	{
+		Engine.Load("Track01_Mobile_02");
+		Scenes.SetField(GameObject.Find("SpawnPoint3").GetComponent("SyberioSpawnPoint"), "IsPlayerSpawnPoint", false);
+		UnityEngine.Object.Destroy(Camera.main.GetComponent<MotionBlur>());
+		EngineHost.Step();   // the race spawns its cars, all AI: the camera has no car to follow
+		SyberioGameSession.Instance.enablePostFX = true;
+		SyberioRace.Instance.TimeToStart = 0;
+		EngineHost.Step(2);   // the boosts start
+		MotionBlur blur = Camera.main.GetComponent<MotionBlur>();
+		Assert.NotNull(blur);
+		Assert.Null(Camera.main.GetComponent<SyberioCarCamera>().TargetCar);
+
+		Use((GRacerCar)SyberioRace.Instance.Cars[0], EPowerUpType.Boost);
+		EngineHost.Step();
+		Assert.False(blur.enabled);
 	}
 
 	[Fact]
