@@ -137,7 +137,6 @@ public class RaceTests
 		ai.ClampToPathCamDistSquared = 60000;
 		EngineHost.Step(2);
 		Assert.False(car.rigidbody.isKinematic);
-		Assert.True(car.rigidbody.velocity.z > 0);
 		Assert.True(car.rigidbody.velocity.z > 15);   // it keeps the rail speed, at least 80 km/h
 	}
 
