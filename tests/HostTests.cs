@@ -33,14 +33,20 @@ public class HostTests
 		Assert.Equal("Track02_Mobile_02", Application.loadedLevelName);
 	}
 
-	[Fact]
-	public void PauseStopsTimeAndContinueResumes()
+	// The first track, paused by the pause axis.
+	static void Pause()
 	{
 		Load("Track01_Mobile_02");
 		EngineHost.Step(5);
 		Input.SetAxis("InGamePause_Android", 1);
 		EngineHost.Step();
 		Input.SetAxis("InGamePause_Android", 0);
+	}
+
+	[Fact]
+	public void PauseStopsTimeAndContinueResumes()
+	{
+		Pause();
 		Assert.True(SyberioGameSession.Instance.IsPaused);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.NotNull(Object.FindObjectOfType(typeof(PauseMenu)));
@@ -62,11 +68,7 @@ public class HostTests
 	[Fact]
 	public void PauseToolbarTakesTheKeysBackAfterTheMouseLeftAVolumeRow()
 	{
-		Load("Track01_Mobile_02");
-		EngineHost.Step(5);
-		Input.SetAxis("InGamePause_Android", 1);
-		EngineHost.Step();
-		Input.SetAxis("InGamePause_Android", 0);
+		Pause();
 		EngineHost.Step();
 		float music = SyberioAudioManager.Instance.MusicVolume;
 		Hover("options");

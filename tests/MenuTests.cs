@@ -20,12 +20,14 @@ public class MenuTests
 			s.Board.addToLeaderBoard(1, 80.5f);
 			s.As("bob");
 			s.Board.addToLeaderBoard(1, 75.25f);
-			s.Read(() => s.Board.bufferLeaderBoard(1), s.Board.getLeaderBoard, t => t.Contains("ann"));
+			s.As("cy lee");
+			s.Board.addToLeaderBoard(1, 90f);
+			s.Read(() => s.Board.bufferLeaderBoard(1), s.Board.getLeaderBoard, t => t.Contains("ann") && t.Contains("cy lee"));
 			SyberioMenuLeaderboard menu = new GameObject("leaderboard").AddComponent<SyberioMenuLeaderboard>();
 			EngineHost.Step();
 			menu.enable();
 			Assert.True(Until(() => Texts("Label").Contains("ann")));
-			Assert.Equal(new[] { "1)", "bob", "01:15:25", "2)", "ann", "01:20:50" }, Texts("Label"));
+			Assert.Equal(new[] { "1)", "bob", "01:15:25", "2)", "ann", "01:20:50", "3)", "cy lee", "01:30:00" }, Texts("Label"));
 			Assert.True(Drew("10 BEST TIMES - CITY", "Button"));
 
 			EngineHost.Step(16); // past the half-second guard between board changes
@@ -34,22 +36,6 @@ public class MenuTests
 			Input.SetKey(KeyCode.RightArrow, false);
 			Assert.True(Drew("10 TOP RACERS", "Button"));
 			Assert.Empty(Texts("Label"));
-		}
-	}
-
-	[Fact]
-	public void LeaderboardTimeRowKeepsANameWithASpace()
-	{
-		using (ScoreScene s = new ScoreScene())
-		{
-			s.As("ann lee");
-			s.Board.addToLeaderBoard(1, 80.5f);
-			s.Read(() => s.Board.bufferLeaderBoard(1), s.Board.getLeaderBoard, t => t.Contains("ann lee"));
-			SyberioMenuLeaderboard menu = new GameObject("leaderboard").AddComponent<SyberioMenuLeaderboard>();
-			EngineHost.Step();
-			menu.enable();
-			Assert.True(Until(() => Texts("Label").Length == 3));
-			Assert.Equal(new[] { "1)", "ann lee", "01:20:50" }, Texts("Label"));
 		}
 	}
 
