@@ -155,9 +155,9 @@ public class GRacerCar : SyberioCar, ISyberioHomingMissileTarget, ISyberioCollec
 
         // Uses the third ColorCorrectionCurves on the camera; with two or fewer, shield tinting
         // stays off.
-        ColorCorrectionCurves[] cams = carCamera.gameObject.GetComponents<ColorCorrectionCurves>();
-        if (cams.Length > 2){
-            camCurves = cams[2];
+        ColorCorrectionCurves[] cameraCurves = carCamera.gameObject.GetComponents<ColorCorrectionCurves>();
+        if (cameraCurves.Length > 2){
+            camCurves = cameraCurves[2];
         }
 
     }
@@ -180,9 +180,9 @@ public class GRacerCar : SyberioCar, ISyberioHomingMissileTarget, ISyberioCollec
 
             // Tint follows the car the camera is following, not this car. Every car's Update
             // writes the same value.
-            GRacerCar b = carCamera.TargetCar as GRacerCar;
-            if(b!=null){
-                camCurves.enabled = b.IsShielded && SyberioLazySingletonComponent<SyberioGameSession>.Instance.EnablePostFX;
+            GRacerCar targetCar = carCamera.TargetCar as GRacerCar;
+            if(targetCar!=null){
+                camCurves.enabled = targetCar.IsShielded && SyberioLazySingletonComponent<SyberioGameSession>.Instance.EnablePostFX;
             }
 
         }
@@ -334,17 +334,17 @@ public class GRacerCar : SyberioCar, ISyberioHomingMissileTarget, ISyberioCollec
         {
             // Spawns one physics step ahead of the car so the missile does not start behind it at
             // speed.
-            GameObject fireMssle = (GameObject)Instantiate(missilePrefab, MissileOffset.transform.position + rigidbody.velocity * Time.fixedDeltaTime, MissileOffset.transform.rotation);
-            if (fireMssle)
+            GameObject missile = (GameObject)Instantiate(missilePrefab, MissileOffset.transform.position + rigidbody.velocity * Time.fixedDeltaTime, MissileOffset.transform.rotation);
+            if (missile)
             {
-                SyberioHomingMissile missleScript = fireMssle.GetComponent<SyberioHomingMissile>();
-                if (missleScript)
+                SyberioHomingMissile missileScript = missile.GetComponent<SyberioHomingMissile>();
+                if (missileScript)
                 {
                     // Parks the missile far below the track with no target.
-                    missleScript.transform.position = new Vector3(0, -1000, 0);
-                    missleScript.Owner = gameObject;
-                    missleScript.SetTargetAndPath(null, null);
-                    missleScript.rigidbody.velocity += rigidbody.velocity;
+                    missileScript.transform.position = new Vector3(0, -1000, 0);
+                    missileScript.Owner = gameObject;
+                    missileScript.SetTargetAndPath(null, null);
+                    missileScript.rigidbody.velocity += rigidbody.velocity;
                 }
             }
         }
@@ -354,23 +354,23 @@ public class GRacerCar : SyberioCar, ISyberioHomingMissileTarget, ISyberioCollec
     {
         if (missilePrefab)
         {
-            GameObject fireMssle = (GameObject)Instantiate(missilePrefab, MissileOffset.transform.position + rigidbody.velocity * Time.fixedDeltaTime, MissileOffset.transform.rotation);
-            if (fireMssle)
+            GameObject missile = (GameObject)Instantiate(missilePrefab, MissileOffset.transform.position + rigidbody.velocity * Time.fixedDeltaTime, MissileOffset.transform.rotation);
+            if (missile)
             {
-                SyberioHomingMissile missleScript = fireMssle.GetComponent<SyberioHomingMissile>();
-                if (missleScript)
+                SyberioHomingMissile missileScript = missile.GetComponent<SyberioHomingMissile>();
+                if (missileScript)
                 {
-                    missleScript.Owner = gameObject;
+                    missileScript.Owner = gameObject;
                     GRacerCar target = SyberioExplicitSingletonComponent<SyberioRace>.Instance.GetCarInFrontOfCar(this) as GRacerCar;
                     if (target)
                     {
-                        missleScript.SetTargetAndPath(target, SyberioExplicitSingletonComponent<SyberioRace>.Instance.Path);
+                        missileScript.SetTargetAndPath(target, SyberioExplicitSingletonComponent<SyberioRace>.Instance.Path);
                     }
                     else
                     {
-                        missleScript.SetTargetAndPath(null, null);
+                        missileScript.SetTargetAndPath(null, null);
                     }
-                    missleScript.rigidbody.velocity += rigidbody.velocity;
+                    missileScript.rigidbody.velocity += rigidbody.velocity;
                 }
             }
         }

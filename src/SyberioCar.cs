@@ -284,7 +284,7 @@ public class SyberioCar : MonoBehaviour
 
         // A status below 3 covers airborne (-1) and zero to two wheels down. Downforce is skipped
         // during flip recovery so it does not work against the righting impulses.
-        if (isFlipRecovering == false && this.airborneStatus < 3 && this.airborneDownforce != 0f)
+        if (isFlipRecovering == false && this.airborneStatus < AirtimeLevel.high && this.airborneDownforce != 0f)
         {
             base.rigidbody.AddForceAtPosition(Vector3.up * this.airborneDownforce * -1, this.Controls.centerOfMass.position, ForceMode.Force);
         }
@@ -315,21 +315,18 @@ public class SyberioCar : MonoBehaviour
         // Only player cars track wrong-way driving.
         if (IsPlayerCar && NextCheckPoint != null)
         {
-            var myFwd = transform.forward;
+            var forward = transform.forward;
             // Flattened to the horizontal plane so slopes do not affect the heading comparison.
-            var myFwd_ = new Vector3(myFwd.x, 0, myFwd.z);
-            myFwd_.Normalize();
-            Debug.DrawRay(transform.position, myFwd_, Color.yellow);
+            var flatForward = new Vector3(forward.x, 0, forward.z);
+            flatForward.Normalize();
+            Debug.DrawRay(transform.position, flatForward, Color.yellow);
 
-            var _x = -transform.position.x + WrongWayNextCheckPoint.transform.position.x;
-            var _y = -transform.position.y + WrongWayNextCheckPoint.transform.position.y;
-            var _z = -transform.position.z + WrongWayNextCheckPoint.transform.position.z;
-            var dir = new Vector3(_x, _y, _z);
-            var dir_ = new Vector3(dir.x, 0, dir.z);
-            dir_.Normalize();
-            Debug.DrawRay(transform.position, dir_, Color.red);
+            var toCheckPoint = WrongWayNextCheckPoint.transform.position - transform.position;
+            var flatToCheckPoint = new Vector3(toCheckPoint.x, 0, toCheckPoint.z);
+            flatToCheckPoint.Normalize();
+            Debug.DrawRay(transform.position, flatToCheckPoint, Color.red);
 
-            if (Vector3.Dot(myFwd_, dir_) < Mathf.Cos(wrongWayToleranceAngle * Mathf.Deg2Rad))
+            if (Vector3.Dot(flatForward, flatToCheckPoint) < Mathf.Cos(wrongWayToleranceAngle * Mathf.Deg2Rad))
             {
                 // IsWrongWay turns on only after wrongWayTimeMax (2 s) of continuous wrong
                 // heading. A single frame with an acceptable heading resets the timer.
@@ -572,16 +569,16 @@ public class SyberioCar : MonoBehaviour
     public void SetAiEnabled(bool enable)
     {
         // Human input is the opposite of AI input. Steering components follow the AI state.
-        var arm = base.GetComponent<SyberioCarInputHuman>();
-        if (arm)
+        var humanInput = base.GetComponent<SyberioCarInputHuman>();
+        if (humanInput)
         {
-            arm.enabled = !enable;
+            humanInput.enabled = !enable;
         }
 
-        var acom = base.GetComponent<SyberioCarInputAI>();
-        if (acom)
+        var aiInput = base.GetComponent<SyberioCarInputAI>();
+        if (aiInput)
         {
-            acom.enabled = enable;
+            aiInput.enabled = enable;
         }
 
         Steering[] steers = base.GetComponents<Steering>();
@@ -661,11 +658,11 @@ public class SyberioCar : MonoBehaviour
             var flasher = this.gameObject.AddComponent<SyberioGeometryFlashHelper>();
             if (null != flasher)
             {
-                var lodh = base.GetComponent<SyberioLODHandler>();
+                var lodHandler = base.GetComponent<SyberioLODHandler>();
                 var flashObjects = new List<GameObject>();
-                if (null != lodh && null != lodh.CurrentLod)
+                if (null != lodHandler && null != lodHandler.CurrentLod)
                 {
-                    flashObjects.Add(lodh.CurrentLod);
+                    flashObjects.Add(lodHandler.CurrentLod);
                 }
                 if (null != this.BrakeLightsMesh)
                 {
@@ -675,8 +672,8 @@ public class SyberioCar : MonoBehaviour
                 {
                     for (int i = this.Controls.wheels.Length - 1; i >= 0; --i)
                     {
-                        var llodh = this.Controls.wheels[i].GetComponent<SyberioLODHandler>();
-                        flashObjects.Add(llodh.CurrentLod);
+                        var wheelLodHandler = this.Controls.wheels[i].GetComponent<SyberioLODHandler>();
+                        flashObjects.Add(wheelLodHandler.CurrentLod);
                     }
                 }
                 if (this.resetBlobShadow)

@@ -174,11 +174,11 @@ public class SyberioCarInputAI : Vehicle, ISyberioTrainable<SyberioCarInputAI>
     {
         if (null != ControlledCar && SyberioRace.Instance.RaceStarted)
         {
-            float camDist = (this.transform.position - Camera.mainCamera.transform.position).sqrMagnitude;
-            if (AllowClampToPath && camDist > ClampToPathCamDistSquared)
+            float camDistSqr = (this.transform.position - Camera.mainCamera.transform.position).sqrMagnitude;
+            if (AllowClampToPath && camDistSqr > ClampToPathCamDistSquared)
             {
                 // far from camera, close to max speed, like it's on rails
-                if (camDist - ClampToPathCamDistSquared < 10000.0f)
+                if (camDistSqr - ClampToPathCamDistSquared < 10000.0f)
                 {
                     // Inside the first 10000 of squared distance past the clamp threshold the car
                     // is only fed an out-of-range throttle, which the car is handed unclamped; the
@@ -355,10 +355,10 @@ public class SyberioCarInputAI : Vehicle, ISyberioTrainable<SyberioCarInputAI>
         // onto the path.
         if (UpdateStuck())
         {
-            SyberioPathNode popReset = null;
+            SyberioPathNode closestNode = null;
             stuck = 0.0f;
             stuckState = StuckState.NotStuck;
-            ControlledCar.ResetOnPath(ref popReset);
+            ControlledCar.ResetOnPath(ref closestNode);
             return;
         }
 
@@ -367,8 +367,8 @@ public class SyberioCarInputAI : Vehicle, ISyberioTrainable<SyberioCarInputAI>
         // The first sweep looks StuckRecoverySweepAngle to the left of forward; only if it hits a
         // stuck layer is the right side tried.
         Quaternion sweep = Quaternion.AngleAxis(-StuckRecoverySweepAngle, transform.up);
-        Vector3 firstSweepDir = sweep * transform.forward;
-        hits = rigidbody.SweepTestAll(firstSweepDir, StuckRecoverySweepDistance);
+        Vector3 sweepDir = sweep * transform.forward;
+        hits = rigidbody.SweepTestAll(sweepDir, StuckRecoverySweepDistance);
         if (0 < hits.Length)
         {
             for (int i = hits.Length - 1; i >= 0; i--)
@@ -385,8 +385,8 @@ public class SyberioCarInputAI : Vehicle, ISyberioTrainable<SyberioCarInputAI>
             {
                 none = true;
                 sweep = Quaternion.AngleAxis(StuckRecoverySweepAngle, transform.up);
-                firstSweepDir = sweep * transform.forward;
-                hits = rigidbody.SweepTestAll(firstSweepDir, StuckRecoverySweepDistance);
+                sweepDir = sweep * transform.forward;
+                hits = rigidbody.SweepTestAll(sweepDir, StuckRecoverySweepDistance);
                 if (0 < hits.Length)
                 {
                     for (int i = hits.Length - 1; i >= 0; i--)
@@ -403,11 +403,11 @@ public class SyberioCarInputAI : Vehicle, ISyberioTrainable<SyberioCarInputAI>
 
         if (none)
         {
-            // firstSweepDir holds whichever side was found clear, so the return target lies
+            // sweepDir holds whichever side was found clear, so the return target lies
             // StuckRecoverySweepDistance that way.
-            stuckReturnTarget = transform.position + firstSweepDir * StuckRecoverySweepDistance;
+            stuckReturnTarget = transform.position + sweepDir * StuckRecoverySweepDistance;
             stuckState = StuckState.StuckReturn;
-            idealDirection = firstSweepDir;
+            idealDirection = sweepDir;
         }
         else
         {
@@ -425,7 +425,7 @@ public class SyberioCarInputAI : Vehicle, ISyberioTrainable<SyberioCarInputAI>
         // sweep distance away, or when a wall now blocks the straight line to it.
         if (dist < StuckTargetDistThreshold
             || dist > StuckRecoverySweepDistance * 1.2f
-            || Physics.Raycast(transform.position, idealDirection.normalized, dist, (int)worldSteering.LayersToCollide))
+            || Physics.Raycast(transform.position, idealDirection.normalized, dist, worldSteering.LayersToCollide))
         {
             stuckState = StuckState.NotStuck;
         }

@@ -72,8 +72,6 @@ public class SyberioSteerToFollowPath : Steering {
 	}
 	
 	protected override Vector3 CalculateForce() {
-		Vector3 resultForce = Vector3.zero;
-		
 		if (SyberioPath != null) {
 			futurePosition = transform.position + rigidbody.velocity * predictionTime;
 			// The timer condition passes while fewer than obstructionTestDelay seconds have passed
@@ -101,7 +99,7 @@ public class SyberioSteerToFollowPath : Steering {
 			return Vector3.Normalize(targetNode.transform.position - futurePosition);
 		}
 		
-		return resultForce;
+		return Vector3.zero;
 	}
 	
 	public void OnDrawGizmos() {

@@ -39,13 +39,13 @@ public class SyberioTractionHelper : MonoBehaviour {
 				breaksFactor = 1f-thisCar.Controls.HandbrakeValue; // more sliding on brakes
 			}
 			// Get angle (slide) between car direction and velocity direction - calculate only once
-			Vector3 localVelocityDirection = transform.forward;
+			Vector3 carDirection = transform.forward;
 			Vector3 velocityDirection = rigidbody.velocity;
 			velocityDirection -= transform.up * Vector3.Dot(velocityDirection, transform.up); // only horizontal component
 			velocityDirection.Normalize();
 			// The signed slide angle between heading and horizontal velocity. At zero velocity
 			// Normalize gives zero, so the angle is 0 and grip returns to 1.
-			angle = -Mathf.Asin( Vector3.Dot(Vector3.Cross(localVelocityDirection, velocityDirection), transform.up));
+			angle = -Mathf.Asin( Vector3.Dot(Vector3.Cross(carDirection, velocityDirection), transform.up));
 			angularVelo = rigidbody.angularVelocity.y;
 
 			if(useSimpleWheels){
@@ -55,8 +55,8 @@ public class SyberioTractionHelper : MonoBehaviour {
 					// rad/s yaw = 0.3, so the scale is 0.7. Clamp01 keeps the scale within 0..1.
 					if(angle * wheel.steering < 0) { 
 						float curFactor = compensationFactor*breaksFactor;
-						float nextTraction = Mathf.Clamp01(curFactor*Mathf.Abs(angularVelo));
-						wheel.tractionGripScale = 1f-nextTraction;
+						float gripLoss = Mathf.Clamp01(curFactor*Mathf.Abs(angularVelo));
+						wheel.tractionGripScale = 1f-gripLoss;
 					} else { // correction of spinning out
 						wheel.tractionGripScale = 1;
 					}
@@ -67,8 +67,8 @@ public class SyberioTractionHelper : MonoBehaviour {
 					if(angle * wheel.steering < 0) { 
 						// only if going at steer angle
 						float curFactor = compensationFactor*breaksFactor;
-						float nextTraction = Mathf.Clamp01(curFactor*Mathf.Abs(angularVelo));
-						wheel.tractionGripScale = 1f-nextTraction;
+						float gripLoss = Mathf.Clamp01(curFactor*Mathf.Abs(angularVelo));
+						wheel.tractionGripScale = 1f-gripLoss;
 					} else { // correction of spinning out
 						wheel.tractionGripScale = 1 ;
 					}
