@@ -94,7 +94,7 @@ public class HUD : MonoBehaviour
 	SyberioAudioSource missileLockAudioSource = null;
 
 	GameObject MainCamera;
-	SyberioCarCamera CameraScripts;
+	SyberioCarCamera carCamera;
 	
 	List<string> achievementNames;
 	List<Texture> achievementIcons;
@@ -134,7 +134,7 @@ public class HUD : MonoBehaviour
 	
 	void Awake()
 	{
-		CameraScripts = Camera.main.gameObject.GetComponent<SyberioCarCamera>();
+		carCamera = Camera.main.gameObject.GetComponent<SyberioCarCamera>();
 		targetCarInput = Camera.main.gameObject.GetComponent<SyberioCarInputHuman>();
 	}
 
@@ -201,7 +201,7 @@ public class HUD : MonoBehaviour
 	{
 		// Positions are recomputed only until the player's car finishes, so the finishing position
 		// stays fixed for the results screen.
-		if (false == CameraScripts.TargetCar.HasFinished) {
+		if (false == carCamera.TargetCar.HasFinished) {
 			SyberioExplicitSingletonComponent<SyberioRace>.Instance.SetCarPositions();
 		}
 
@@ -240,9 +240,9 @@ public class HUD : MonoBehaviour
 
 	void OnGUI()
 	{
-		if (null != CameraScripts.TargetCar)
+		if (null != carCamera.TargetCar)
 		{
-			GRacerCar targetCar = CameraScripts.TargetCar as GRacerCar;
+			GRacerCar targetCar = carCamera.TargetCar as GRacerCar;
 
 			// The layout is authored on a 1280x960 canvas and scaled to the screen height, then
 			// centred horizontally. On 1920x1080, scale = 1.125 and offset.x = (1920 - 1440) / 2 =

@@ -177,7 +177,7 @@ public class PauseMenu : MonoBehaviour{
 					if (i > graphicsSettings.Length - 1)
 						i = 0;
 					setGraphicsQuality(i);
-					(GameObject.Find("Main Camera").GetComponent<SSAOEffect>() as Behaviour).enabled = (i == (graphicsSettings.Length - 1));
+					GameObject.Find("Main Camera").GetComponent<SSAOEffect>().enabled = (i == (graphicsSettings.Length - 1));
 					break;
 				case 4: 
 					resSettingsInt--;
@@ -229,7 +229,7 @@ public class PauseMenu : MonoBehaviour{
 					if (i > graphicsSettings.Length - 1)
 						i = 0;					
 					setGraphicsQuality(i);
-					(GameObject.Find("Main Camera").GetComponent<SSAOEffect>() as Behaviour).enabled = (i == (graphicsSettings.Length - 1));
+					GameObject.Find("Main Camera").GetComponent<SSAOEffect>().enabled = (i == (graphicsSettings.Length - 1));
 					break;
 				case 4: 
 					resSettingsInt++;

@@ -74,7 +74,7 @@ class SyberioBoost : MonoBehaviour
 		if (SyberioGameSession.Instance.EnablePostFX)
 		{
 			CameraObject = Camera.main.gameObject;
-			camBlur = (Camera.main as Camera).GetComponent<MotionBlur>();
+			camBlur = Camera.main.GetComponent<MotionBlur>();
 
 			if (camBlur == null)
 			{
@@ -159,7 +159,7 @@ class SyberioBoost : MonoBehaviour
 		{
 			// Forces use the parent's axes and points, so this object must sit under the car
 			// transform.
-			Transform myTransform = ( (Component)this.transform.parent ).transform;
+			Transform myTransform = this.transform.parent.transform;
 
 			//push the car forward only when it is grounded enough
 			if( thisCar.AirborneStatus >= SyberioCar.AirborneLevel.OffroadFlat )

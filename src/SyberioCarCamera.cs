@@ -102,7 +102,7 @@ public class SyberioCarCamera : MonoBehaviour {
       // Without post effects the camera's motion blur is switched off; the session flag is left as
       // the player set it.
       if ( !SyberioGameSession.Instance.EnablePostFX ) {
-         var blur = (MotionBlur) Camera.mainCamera.GetComponent<MotionBlur>();
+         var blur = Camera.mainCamera.GetComponent<MotionBlur>();
          if(null != blur) {
             blur.enabled = false;
          }
@@ -227,7 +227,7 @@ public class SyberioCarCamera : MonoBehaviour {
          FollowerCameraSyncToVehicle();
          firstValidUpdate--;
       }
-      float angle, angleDelta, deltaPos,relDeltaPos, angleDiff;
+      float angle, angleDelta, eyeHeight, angleDiff;
 
       Transform carTransform = targetCar.transform;
       float acc = targetCar.Controls.ThrottleInput;
@@ -250,8 +250,8 @@ public class SyberioCarCamera : MonoBehaviour {
          float maxAbsHeightHardCap = 0f;
 
          float heightDiff, deltaHeightDiff;
-         deltaPos = curPos.y + targetCar.cameraEyeOffset.localPosition.y;
-         heightDiff = currentHeight - deltaPos;
+         eyeHeight = curPos.y + targetCar.cameraEyeOffset.localPosition.y;
+         heightDiff = currentHeight - eyeHeight;
          deltaHeightDiff = deltaHeight - relVel.y;
 
          // Spring on height toward the eye point, gain 4 on both offset and velocity error.
@@ -270,7 +270,7 @@ public class SyberioCarCamera : MonoBehaviour {
 
          // Only when AirborneStatus is 3 or more: nose up lowers the camera, nose down raises it,
          // scaled by the correction fields.
-         if(targetCar.AirborneStatus >= 3) {
+         if(targetCar.AirborneStatus >= AirtimeLevel.high) {
             if(carForward.y > 0) {
                deltaHeight += carForward.y * positivePitchHeightCorrection;
             } else if(carForward.y < 0) {
@@ -284,11 +284,11 @@ public class SyberioCarCamera : MonoBehaviour {
 
          // Height is then hard-clamped to within deltaHeightTolerance of the eye point; both caps
          // are zero here.
-         heightDiff = currentHeight - deltaPos;
+         heightDiff = currentHeight - eyeHeight;
          if(heightDiff > deltaHeightTolerance + maxAbsHeightHardCap) {
-            currentHeight = deltaPos + (deltaHeightTolerance + maxAbsHeightHardCap);
+            currentHeight = eyeHeight + (deltaHeightTolerance + maxAbsHeightHardCap);
          } else if(heightDiff < -deltaHeightTolerance + minAbsHeightHardCap) {
-            currentHeight = deltaPos + (-deltaHeightTolerance + minAbsHeightHardCap);
+            currentHeight = eyeHeight + (-deltaHeightTolerance + minAbsHeightHardCap);
          }
 
          if(isReversing && airborneHeightRadiusOffset != 0f) {
@@ -302,7 +302,7 @@ public class SyberioCarCamera : MonoBehaviour {
       //Horizontal component -- Radius and Angle
       if ( !isStaticCamera ) {
          bool isReversing;
-         float goalRadius, radiusDelta, scaler, speed;
+         float goalRadius, scaler, speed;
          float defaultRadius = Mathf.Abs(targetCar.cameraEyeOffset.localPosition.z);
          speed = Mathf.Sqrt( relVel.x * relVel.x + relVel.z * relVel.z );
 

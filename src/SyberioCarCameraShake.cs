@@ -38,9 +38,9 @@ public class SyberioCarCameraShake : MonoBehaviour {
       randomizer.Normalize();
       // Swaps positions: this object moves to the camera's spot and the camera is offset by the
       // old difference between them.
-      Vector3 doDifference = transform.position - Camera.main.transform.position;
+      Vector3 offsetFromCamera = transform.position - Camera.main.transform.position;
       transform.position = Camera.main.transform.position;
-      Camera.main.transform.position += doDifference;
+      Camera.main.transform.position += offsetFromCamera;
       if(vignette) {
          if(SyberioGameSession.Instance.EnablePostFX) {
             vignette.enabled = true;

@@ -31,7 +31,7 @@ where CollectableUserT : MonoBehaviour, ISyberioCollectableUser<CollectableTypes
 
         // The projector is turned off below Fast quality. On respawn it is turned back on only
         // above Fastest.
-        if ((int)QualitySettings.currentLevel < (int)QualityLevel.Fast && null != lightProjector)
+        if (QualitySettings.currentLevel < QualityLevel.Fast && null != lightProjector)
         {
             lightProjector.enabled = false;
         }
@@ -54,7 +54,7 @@ where CollectableUserT : MonoBehaviour, ISyberioCollectableUser<CollectableTypes
                 respawnTimer = 0.0f;
                 gameObject.SetVisible(true);
 
-                if (lightProjector != null && (int)QualitySettings.currentLevel > (int)QualityLevel.Fastest)
+                if (lightProjector != null && QualitySettings.currentLevel > QualityLevel.Fastest)
                 {
                     lightProjector.enabled = true;
                 }
@@ -65,7 +65,7 @@ where CollectableUserT : MonoBehaviour, ISyberioCollectableUser<CollectableTypes
         {
             // RotateAround here turns the object by Time.deltaTime radians around the world up
             // axis, about one radian per second.
-            transform.RotateAround( new Vector3( 0.0f, 1.0f, 0.0f ), Time.deltaTime );
+            transform.RotateAround( Vector3.up, Time.deltaTime );
         }
     }
 
