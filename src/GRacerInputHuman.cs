@@ -17,7 +17,7 @@ public class GRacerInputHuman : SyberioCarInputHuman
 		controlledCar = ControlledCar as GRacerCar;
 
 		// get camera reference
-		controlledCarCamera = (Camera.main as Camera).gameObject.GetComponent<SyberioCarCamera>();
+		controlledCarCamera = Camera.main.gameObject.GetComponent<SyberioCarCamera>();
 
 		iPhoneSettings.screenCanDarken = false; // don't sleep!
 

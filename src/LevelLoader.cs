@@ -25,7 +25,7 @@ public class LevelLoader : MonoBehaviour {
 	
 	void OnGUI() {
 		// Track 0 shows Track1; any other value shows Track2.
-		if ((int)SyberioLazySingletonComponent<GRacerGamePlaySession>.Instance.Track == 0) {			
+		if (SyberioLazySingletonComponent<GRacerGamePlaySession>.Instance.Track == GRacerRace.ETracks.Track01) {			
 			GUI.DrawTexture(new Rect(0,0,Screen.width,Screen.height),Track1,ScaleMode.StretchToFill,false,0);
 		}
 		else  {

@@ -80,8 +80,8 @@ public class SyberioMenu2D : MonoBehaviour {
     // Update is called once per frame
     void Update()
     {
-        GameObject mainMenuButtonHandler = GameObject.Find("SyberioMainMenuKeyController");
-        if (null != mainMenuButtonHandler && !mainMenuButtonHandler.GetComponent<SyberioMainMenuKeyController>().inSubMenu)
+        GameObject keyControllerObj = GameObject.Find("SyberioMainMenuKeyController");
+        if (null != keyControllerObj && !keyControllerObj.GetComponent<SyberioMainMenuKeyController>().inSubMenu)
         {
             return;
         }
@@ -162,38 +162,38 @@ public class SyberioMenu2D : MonoBehaviour {
         int posX = Screen.width/2;
         int posY = Screen.height/2;
 
-        Rect rect1 = new Rect(posX - 270, posY - 100, 264, 34);
-        Rect rect2 = new Rect(posX + 6, posY - 100, 264, 34);
+        Rect controlsTabRect = new Rect(posX - 270, posY - 100, 264, 34);
+        Rect powerupsTabRect = new Rect(posX + 6, posY - 100, 264, 34);
 
         GUI.Box(new Rect(posX - 278, posY - 106, 556, 400), string.Empty, styleOptionsBG);
 
         if (showControls)
         {
-            GUI.Box(rect1, "controls", styleHelpTabOver);
+            GUI.Box(controlsTabRect, "controls", styleHelpTabOver);
         }
         else
         {
-            GUI.Box(rect1, "controls", styleHelpTab);
+            GUI.Box(controlsTabRect, "controls", styleHelpTab);
         }
 
         if (showPowerups)
         {
-            GUI.Box(rect2, "powerups", styleHelpTabOver);
+            GUI.Box(powerupsTabRect, "powerups", styleHelpTabOver);
         }
         else
         {
-            GUI.Box(rect2, "powerups", styleHelpTab);
+            GUI.Box(powerupsTabRect, "powerups", styleHelpTab);
         }
 
         // Hovering a tab selects it, so the mouse wins over keyboard toggling while it is over a
         // tab.
-        if (rect1.Contains(Event.current.mousePosition))
+        if (controlsTabRect.Contains(Event.current.mousePosition))
         {
             showControls = true;
             showPowerups = false;
         }
 
-        if (rect2.Contains(Event.current.mousePosition))
+        if (powerupsTabRect.Contains(Event.current.mousePosition))
         {
             showPowerups = true;
             showControls = false;
@@ -202,20 +202,20 @@ public class SyberioMenu2D : MonoBehaviour {
         // The tabs are drawn a second time so the hover change shows in this same pass.
         if (showControls)
         {
-            GUI.Box(rect1, "controls", styleHelpTabOver);
+            GUI.Box(controlsTabRect, "controls", styleHelpTabOver);
         }
         else
         {
-            GUI.Box(rect1, "controls", styleHelpTab);
+            GUI.Box(controlsTabRect, "controls", styleHelpTab);
         }
 
         if (showPowerups)
         {
-            GUI.Box(rect2, "powerups", styleHelpTabOver);
+            GUI.Box(powerupsTabRect, "powerups", styleHelpTabOver);
         }
         else
         {
-            GUI.Box(rect2, "powerups", styleHelpTab);
+            GUI.Box(powerupsTabRect, "powerups", styleHelpTab);
         }
 
         if (showControls)

@@ -119,9 +119,9 @@ public class SyberioMenuAchievements : MonoBehaviour
 			// Each line is expected as "name###...description"; the description starts 6
 			// characters after the marker, so three characters past "###" are skipped. A line
 			// without "###" gives -1 and Substring throws.
-			int spaceToken = newLine.IndexOf("###");
-			possibleAchievements.Add(newLine.Substring(0, spaceToken));
-			possibleAchievementsDescriptions.Add(newLine.Substring(spaceToken+6, newLine.Length - spaceToken - 6));
+			int markerPos = newLine.IndexOf("###");
+			possibleAchievements.Add(newLine.Substring(0, markerPos));
+			possibleAchievementsDescriptions.Add(newLine.Substring(markerPos+6, newLine.Length - markerPos - 6));
 		}
 	}
 	private void populateAchievementsGUI(string achievementString)

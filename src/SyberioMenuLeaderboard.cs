@@ -160,12 +160,12 @@ public class SyberioMenuLeaderboard : MonoBehaviour
             {
                 position = line.Substring(0, firstSpacePos);
                 positions.Add(position);
-                int secondSpacePos = line.LastIndexOf(" ");
-                if (secondSpacePos > firstSpacePos)
+                int lastSpacePos = line.LastIndexOf(" ");
+                if (lastSpacePos > firstSpacePos)
                 {
-                    name = line.Substring(firstSpacePos + 1, secondSpacePos - firstSpacePos - 1);
+                    name = line.Substring(firstSpacePos + 1, lastSpacePos - firstSpacePos - 1);
                     names.Add(name);
-                    value = line.Substring(secondSpacePos);
+                    value = line.Substring(lastSpacePos);
                     if (leaderBoardToView == 1 || leaderBoardToView == 2)
                     { //if displaying a time
                         values.Add(ToTime((float)Convert.ToDouble(value)));
@@ -269,18 +269,18 @@ public class SyberioMenuLeaderboard : MonoBehaviour
 
     private string ToTime(float Seconds)
     {
-        string Time = null;
+        string result = null;
         Seconds = Mathf.RoundToInt(Seconds * 100) / 100f;
         if (Seconds >= 60)
         {
-            Time += Mathf.Floor(Seconds / 60).ToString("00");
+            result += Mathf.Floor(Seconds / 60).ToString("00");
             Seconds %= 60;
         }
         else
-            Time += "00";
+            result += "00";
         // Formats as minutes:seconds:hundredths; for example, 75.25 gives "01:15:25".
-        Time += ":" + Mathf.Floor(Seconds).ToString("00") + ":" + ((Seconds % 1) * 100).ToString("00");
-        return Time;
+        result += ":" + Mathf.Floor(Seconds).ToString("00") + ":" + ((Seconds % 1) * 100).ToString("00");
+        return result;
     }
 
 }

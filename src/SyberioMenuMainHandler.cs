@@ -68,8 +68,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 
         // Only Track01 and Track02 set selectedTrack; any other value leaves it as set in the
         // inspector, and setTimeReadouts then writes nothing.
-        GRacerRace.ETracks track = (GRacerRace.ETracks)GRacerGamePlaySession.Instance.Track;
-        switch (track)
+        switch (GRacerGamePlaySession.Instance.Track)
         {
             case GRacerRace.ETracks.Track01:
                 selectedTrack = 1;
@@ -126,7 +125,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 			// Each field the options screen can change is copied into the session's tmp fields, so
 			// case 13 can put them back on cancel.
 			GameObject.Find("SyberioMainMenuKeyController").GetComponent<SyberioMainMenuKeyController>().inSubMenu = true;
-			SyberioMenu2D.Menu2DInt = 1;
+			SyberioMenu2D.Menu2DInt = (int)Menu2D.Options;
 			Debug.Log("Player clicked the options button");
             SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpMusicVolume = SyberioLazySingletonComponent<SyberioAudioManager>.Instance.MusicVolume;
             SyberioLazySingletonComponent<SyberioGameSession>.Instance.tmpSfxVolume = SyberioLazySingletonComponent<SyberioAudioManager>.Instance.EffectVolume;
@@ -142,11 +141,11 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 			break;
 		case 9:
             SyberioLazySingletonComponent<SyberioMetricsAPI>.Instance.logEvent("googleracer", "helpViewed");
-            SyberioMenu2D.Menu2DInt = 2;
+            SyberioMenu2D.Menu2DInt = (int)Menu2D.Help;
             Debug.Log("Player clicked the help button");
 			break;
 	    case 10:
-            SyberioMenu2D.Menu2DInt = 3;
+            SyberioMenu2D.Menu2DInt = (int)Menu2D.About;
             Debug.Log("Player clicked the about button");
 			break;
 		case 11:
@@ -198,7 +197,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 			{
 			case GRacerRace.ECarPrefabs.GT40:
 				GameObject	GT40SkinChanger =  GameObject.Find("GT40_Mobile");
-				SyberioSkinHelper	GT40skinHelper = (SyberioSkinHelper)GT40SkinChanger.GetComponent<SyberioSkinHelper>();
+				SyberioSkinHelper	GT40skinHelper = GT40SkinChanger.GetComponent<SyberioSkinHelper>();
 				if(null != GT40skinHelper)
 				{
 					GT40skinHelper.SetPreviousSkin();
@@ -215,7 +214,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 			case GRacerRace.ECarPrefabs.AstonMartin:
 			default:
 				GameObject	astonMartinSkinChanger =  GameObject.Find("AstonMartin_Mobile");
-				SyberioSkinHelper	astonMartinSkinHelper = (SyberioSkinHelper)astonMartinSkinChanger.GetComponent<SyberioSkinHelper>();
+				SyberioSkinHelper	astonMartinSkinHelper = astonMartinSkinChanger.GetComponent<SyberioSkinHelper>();
 				if(null != astonMartinSkinHelper)
 				{
 					astonMartinSkinHelper.SetPreviousSkin();
@@ -225,7 +224,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 				GameObject.Find("skinName").GetComponent<TextMesh>().text = getSkinName((int)GRacerGamePlaySession.Instance.PlayerCarPrefab, astonMartinSkinHelper.currentSkinIndex);
 
 				GameObject astonMartin2SkinChanger =  GameObject.Find("AstonMartin_Mobile2");
-				SyberioSkinHelper astonMartin2SkinHelper = (SyberioSkinHelper)astonMartin2SkinChanger.GetComponent<SyberioSkinHelper>();
+				SyberioSkinHelper astonMartin2SkinHelper = astonMartin2SkinChanger.GetComponent<SyberioSkinHelper>();
 				if(null != astonMartin2SkinHelper)
 				{
 					astonMartin2SkinHelper.SetPreviousSkin();
@@ -246,7 +245,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 				
 			case GRacerRace.ECarPrefabs.GT40:
 				GameObject	GT40SkinChanger =  GameObject.Find("GT40_Mobile");
-				SyberioSkinHelper	GT40skinHelper = (SyberioSkinHelper)GT40SkinChanger.GetComponent<SyberioSkinHelper>();
+				SyberioSkinHelper	GT40skinHelper = GT40SkinChanger.GetComponent<SyberioSkinHelper>();
 				if(null != GT40skinHelper)
 				{
 					GT40skinHelper.SetNextSkin();
@@ -260,7 +259,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 			case GRacerRace.ECarPrefabs.AstonMartin:
 			default:
 				GameObject	astonMartinSkinChanger =  GameObject.Find("AstonMartin_Mobile");
-				SyberioSkinHelper	astonMartinSkinHelper = (SyberioSkinHelper)astonMartinSkinChanger.GetComponent<SyberioSkinHelper>();
+				SyberioSkinHelper	astonMartinSkinHelper = astonMartinSkinChanger.GetComponent<SyberioSkinHelper>();
 				if(null != astonMartinSkinHelper)
 				{
 					astonMartinSkinHelper.SetNextSkin();
@@ -270,7 +269,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 				GameObject.Find("skinName").GetComponent<TextMesh>().text = getSkinName((int)GRacerGamePlaySession.Instance.PlayerCarPrefab, astonMartinSkinHelper.currentSkinIndex);
 				
 				GameObject astonMartin2SkinChanger =  GameObject.Find("AstonMartin_Mobile2");
-				SyberioSkinHelper astonMartin2SkinHelper = (SyberioSkinHelper)astonMartin2SkinChanger.GetComponent<SyberioSkinHelper>();
+				SyberioSkinHelper astonMartin2SkinHelper = astonMartin2SkinChanger.GetComponent<SyberioSkinHelper>();
 				if(null != astonMartin2SkinHelper)
 				{
 					astonMartin2SkinHelper.SetNextSkin();
@@ -321,7 +320,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 			print(currentCarObj);
 			if(currentCarObj)
 			{
-				SyberioSkinHelper	skinHelper = (SyberioSkinHelper)currentCarObj.GetComponent<SyberioSkinHelper>();
+				SyberioSkinHelper	skinHelper = currentCarObj.GetComponent<SyberioSkinHelper>();
 				GameObject.Find("skinName").GetComponent<TextMesh>().text = getSkinName(currentCarPrefab, skinHelper.currentSkinIndex);
 			}
 			else
@@ -372,7 +371,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 			
 			if(currentCarObj2)
 			{
-				SyberioSkinHelper	skinHelper = (SyberioSkinHelper)currentCarObj2.GetComponent<SyberioSkinHelper>();
+				SyberioSkinHelper	skinHelper = currentCarObj2.GetComponent<SyberioSkinHelper>();
 				GameObject.Find("skinName").GetComponent<TextMesh>().text = getSkinName(currentCarPrefab2, skinHelper.currentSkinIndex);
 			}
 			else
@@ -412,8 +411,7 @@ public class SyberioMenuMainHandler : MonoBehaviour {
 	}
 	private IEnumerator StartRace()
 	{
-		AsyncOperation startLevel = Application.LoadLevelAsync("Loading");
-		yield return startLevel;
+		yield return Application.LoadLevelAsync("Loading");
 	}
 	
 	/// <summary>

@@ -35,7 +35,7 @@ public class SyberioMenuMouseOver : MonoBehaviour
 	{
 		bool enableButton = false;
 
-		SyberioMenuButtonHandler butHandler = (SyberioMenuButtonHandler) GetComponent<SyberioMenuButtonHandler>();
+		SyberioMenuButtonHandler butHandler = GetComponent<SyberioMenuButtonHandler>();
 		if(butHandler != null) { 
 			foreach (int state in butHandler.EnabledOnStates)
 			{

@@ -131,12 +131,12 @@ public class SyberioMenuOptions : MonoBehaviour {
 				adjustSfxVolume();
 				break;
             case 3:
-                int temp = (int)QualitySettings.currentLevel;
-                temp--;
-                if (temp > graphicsSettings.Length - 1) {
-                    temp = 0;
+                int qualityLevel = (int)QualitySettings.currentLevel;
+                qualityLevel--;
+                if (qualityLevel > graphicsSettings.Length - 1) {
+                    qualityLevel = 0;
                 }
-                setGraphicsQuality(temp);
+                setGraphicsQuality(qualityLevel);
                 break;
             case 4:
                 resSettingsInt--;
@@ -167,13 +167,13 @@ public class SyberioMenuOptions : MonoBehaviour {
 				adjustSfxVolume();
 				break;
             case 3:
-                int temp = (int)QualitySettings.currentLevel;
-                temp++;
+                int qualityLevel = (int)QualitySettings.currentLevel;
+                qualityLevel++;
                 // Wraps past the last named level back to 0 ("low").
-                if (temp > graphicsSettings.Length - 1) {
-                    temp = 0;
+                if (qualityLevel > graphicsSettings.Length - 1) {
+                    qualityLevel = 0;
                 }
-                setGraphicsQuality(temp);
+                setGraphicsQuality(qualityLevel);
                 break;
             case 4:
                 resSettingsInt++;
