@@ -98,24 +98,24 @@ public class SyberioAchievementsMeasurer : MonoBehaviour {
 	
 	//Achievement #1
 	private void RaceCompleteAchievement() {
-		string AchievementName2 = "Race Complete";
-		if (PlayerHasAchievement(AchievementName2))
+		string achievementName = "Race Complete";
+		if (PlayerHasAchievement(achievementName))
 			return;
 		
 		// Each award needs its own icons index, so icons must have at least 7 entries.
-		ScoreboardAPI.addAchievement(AchievementName2, icons[0]);
-		achievements.Add(AchievementName2);
+		ScoreboardAPI.addAchievement(achievementName, icons[0]);
+		achievements.Add(achievementName);
 	}
 	
 	//achievement #2
 	private void RaceFirstPlace() {
-		string AchievementName2 = "Race 1st Place";
-		if (PlayerHasAchievement(AchievementName2))
+		string achievementName = "Race 1st Place";
+		if (PlayerHasAchievement(achievementName))
 			return;
 		
 		if (PlayerCar.CurrentPosition == 1) {
-			ScoreboardAPI.addAchievement(AchievementName2, icons[1]);
-			achievements.Add(AchievementName2);
+			ScoreboardAPI.addAchievement(achievementName, icons[1]);
+			achievements.Add(achievementName);
 		}
 	}
 	
@@ -123,72 +123,72 @@ public class SyberioAchievementsMeasurer : MonoBehaviour {
 	private void GoldTime() {
 		// Name depends on the track, e.g. "Race Gold Trophy (Track 1)", which PlatinumTrophy
 		// checks for.
-		string AchievementName2 = "Race Gold Trophy (Track " + race.TrackNumber.ToString() + ")";
-		if (PlayerHasAchievement(AchievementName2))
+		string achievementName = "Race Gold Trophy (Track " + race.TrackNumber.ToString() + ")";
+		if (PlayerHasAchievement(achievementName))
 			return;
 		
 		//Getting Gold only requires beating the gold time
 		if (PlayerCar.BetterThanGoldTime()) {
-			ScoreboardAPI.addAchievement(AchievementName2, icons[2]);
-			achievements.Add(AchievementName2);
+			ScoreboardAPI.addAchievement(achievementName, icons[2]);
+			achievements.Add(achievementName);
 		}
 	}
 	
 	//flawless
 	private void Flawless() {
-		string AchievementName2 = "Flawless";
-		if (PlayerHasAchievement(AchievementName2))
+		string achievementName = "Flawless";
+		if (PlayerHasAchievement(achievementName))
 			return;
 		
 		//No crashes is the crieteria for flawless
 		if (!PlayerCar.HasCrashed) {
-			ScoreboardAPI.addAchievement(AchievementName2, icons[3]);
-			achievements.Add(AchievementName2);
+			ScoreboardAPI.addAchievement(achievementName, icons[3]);
+			achievements.Add(achievementName);
 		}
 	}
 	
 	//passive
 	private void Passive() {
-		string AchievementName2 = "Passive";
-		if (PlayerHasAchievement(AchievementName2))
+		string achievementName = "Passive";
+		if (PlayerHasAchievement(achievementName))
 			return;
 		
 		//Criteria for passive met?
 		if (PlayerCar.Passive) {
-			ScoreboardAPI.addAchievement(AchievementName2, icons[4]);
-			achievements.Add(AchievementName2);
+			ScoreboardAPI.addAchievement(achievementName, icons[4]);
+			achievements.Add(achievementName);
 		}
 	}
 	
 	
 	//agressive
 	private void Aggressive() {
-		string AchievementName2 = "Aggressive";
-		if (PlayerHasAchievement(AchievementName2))	
+		string achievementName = "Aggressive";
+		if (PlayerHasAchievement(achievementName))	
 			return;
 		
 		//Is the agressive crieteria met?
 		if (PlayerCar.Aggressive) {
-			ScoreboardAPI.addAchievement(AchievementName2, icons[5]);
-			achievements.Add(AchievementName2);
+			ScoreboardAPI.addAchievement(achievementName, icons[5]);
+			achievements.Add(achievementName);
 		}
 	}
 	
 	
 	//completes only when two gold times are achieved (one per track)
 	private void PlatinumTrophy() {
-		string AchievementName2 = "Race Platinum Trophy"; //name of this trophy
+		string achievementName = "Race Platinum Trophy"; //name of this trophy
 		string PlatinumReq1 = "Race Gold Trophy (Track 1)"; //gold trophy 1
 		string PlatinumReq2 = "Race Gold Trophy (Track 2)"; //gold trophy 2
 		
-		if (PlayerHasAchievement(AchievementName2)) //if they already have this trophy, return
+		if (PlayerHasAchievement(achievementName)) //if they already have this trophy, return
 			return;
 		
 		// Both gold names must already be in achievements, whether loaded from the scoreboard or
 		// earned this session.
 		if (achievements.Contains(PlatinumReq1) && achievements.Contains(PlatinumReq2)) {
-			ScoreboardAPI.addAchievement(AchievementName2, icons[6]);
-			achievements.Add(AchievementName2);
+			ScoreboardAPI.addAchievement(achievementName, icons[6]);
+			achievements.Add(achievementName);
 		}
 	}
 	
@@ -243,9 +243,9 @@ public class SyberioAchievementsMeasurer : MonoBehaviour {
 		if (GUI.Button(new Rect(10,buttonY,200,30), "Aggressive")) {
 			// Unlike the others, this button adds even if already earned, so repeated clicks add
 			// duplicates.
-			string AchievementName2 = "Aggressive";
-			ScoreboardAPI.addAchievement(AchievementName2, icons[5]);
-			achievements.Add(AchievementName2);
+			string achievementName = "Aggressive";
+			ScoreboardAPI.addAchievement(achievementName, icons[5]);
+			achievements.Add(achievementName);
 		}
 		buttonY += 40;
 		

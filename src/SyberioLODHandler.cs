@@ -85,14 +85,14 @@ public class SyberioLODHandler : MonoBehaviour
 		Vector3 vectorDiff = cameraWorldPos - thisWorldPos;
 		// Squared distance is compared with squared thresholds, which avoids a square root. For
 		// example, ActiveDistances {10, 50} at 30 units picks index 1.
-		float diff = vectorDiff.sqrMagnitude;
+		float sqrDistance = vectorDiff.sqrMagnitude;
 		
         int i = 0;
 		// If every threshold is passed, i equals ActiveDistances.Length, which selects the LOD
 		// after the last threshold. LODs therefore needs one more entry than ActiveDistances.
 		for(; i < ActiveDistances.Length; i++)
 		{
-			if(ActiveDistances[i]*ActiveDistances[i] > diff)
+			if(ActiveDistances[i]*ActiveDistances[i] > sqrDistance)
 			{
 				// Here we know which LOD to use (located at the current value of i)
 				break;
@@ -115,21 +115,21 @@ public class SyberioLODHandler : MonoBehaviour
 		}
     }
 
-	private void MakeMeshVisible(int loop)
+	private void MakeMeshVisible(int lodIndex)
     {
 		if (CurrentLODIndex < 0)
             CurrentLODIndex = 0;
 
-		if (loop != CurrentLODIndex)
+		if (lodIndex != CurrentLODIndex)
         {
 			if (null != CurrentLod)
 			{
 				CurrentLod.SetVisible( false );
 			}
 			
-			CurrentLod = LODs[loop];
+			CurrentLod = LODs[lodIndex];
 			CurrentLod.SetVisible( true );
-			CurrentLODIndex = loop;
+			CurrentLODIndex = lodIndex;
 		}
 	}
 }

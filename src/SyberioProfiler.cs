@@ -106,11 +106,11 @@ public class SyberioProfiler : List<SyberioProfiler>
             elapsedOverhead));
         indent += "\t";
 
-        foreach (SyberioProfiler SyberioProfiler in this)
+        foreach (SyberioProfiler child in this)
         {
             // A child's p% is against this node's elapsed time. Its t% is against the totalTime
             // passed in from the top.
-            SyberioProfiler.Print(indent, elapsed, totalTime);
+            child.Print(indent, elapsed, totalTime);
         }
         // Printing resets the counters, so each print covers only the time since the previous
         // print.
@@ -126,26 +126,26 @@ public class SyberioProfiler : List<SyberioProfiler>
     {
         try
         {
-            SyberioProfiler newSyberioProfiler = null;
-            SyberioProfiler currSyberioProfiler = stack.Peek();
-            currSyberioProfiler.overhead.Start();
-            var newLevel = currSyberioProfiler.level + 1;
+            SyberioProfiler node = null;
+            SyberioProfiler current = stack.Peek();
+            current.overhead.Start();
+            var newLevel = current.level + 1;
 
             // specialize common deep recursions
             if (null != previous && newLevel == previous.level && name.Equals(previous.Name))
             {
-                newSyberioProfiler = previous;
+                node = previous;
             }
             else
             {
                 // find child
-                int i = currSyberioProfiler.Count - 1;
+                int i = current.Count - 1;
                 // The search runs newest first. If nothing matches, i ends at -1 and a child is
                 // created.
                 for (; i >= 0; --i)
                 {
-                    newSyberioProfiler = currSyberioProfiler[i];
-                    if (newSyberioProfiler.name.Equals(name))
+                    node = current[i];
+                    if (node.name.Equals(name))
                     {
                         break;
                     }
@@ -154,15 +154,15 @@ public class SyberioProfiler : List<SyberioProfiler>
                 // create child
                 if (0 > i)
                 {
-                    newSyberioProfiler = new SyberioProfiler(name, newLevel);
-                    currSyberioProfiler.Add(newSyberioProfiler);
+                    node = new SyberioProfiler(name, newLevel);
+                    current.Add(node);
                 }
             }
 
-            stack.Push(newSyberioProfiler);
-            newSyberioProfiler.callCount++;
-            currSyberioProfiler.overhead.Stop();
-            newSyberioProfiler.work.Start();
+            stack.Push(node);
+            node.callCount++;
+            current.overhead.Stop();
+            node.work.Start();
         }
         catch(Exception)
         {
